@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Lookup callbacks supplied by the caller. The second returns a string for an asset object.
+/// </summary>
+public delegate string GUIDFromPathDelegate( string guid );
+public delegate string GetAssetPathDelegate( UnityEngine.Object asset );

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class EndOfTimeText : MonoBehaviour
+{
+	/// <summary>
+	/// Pops from zero to the original scale in 0.5 s, holds full alpha for 3 s, then fades out.
+	/// Estimated time keeps it running while game time is scaled or paused.
+	/// </summary>
+	public void StartAnimation()
+	{
+		Vector3 sv = gameObject.transform.localScale;
+		gameObject.transform.localScale = new Vector3(0f, 0f, 0f);
+		
+		LeanTween.scale(gameObject, sv, 0.5f).setEase(LeanTweenType.easeOutBack).setUseEstimatedTime(true);
+		LeanTween.value(gameObject, UpdateAlpha, 1f, 1f, 3f).setEase(LeanTweenType.easeOutSine).setOnComplete(FadeOut).setUseEstimatedTime(true);
+	}
+	
+	private void FadeOut()
+	{
+		LeanTween.value(gameObject, UpdateAlpha, 1f, 0f, 0.25f).setEase(LeanTweenType.easeOutSine).setOnComplete(KillMe).setUseEstimatedTime(true);
+		// Doubles the scale while fading over the same 0.25 s.
+		Vector3 newScale = gameObject.transform.localScale * 2.0f;
+		LeanTween.scale(gameObject, newScale, 0.25f).setEase(LeanTweenType.easeOutSine).setUseEstimatedTime(true);
+	}
+	
+	/// <summary>
+	/// Deactivates rather than destroys, so the object can be shown again with StartAnimation.
+	/// </summary>
+	private void KillMe()
+	{
+		gameObject.SetActive(false);
+	}
+	
+	private void UpdateAlpha(float a)
+	{
+		Color oldColor = GetComponent<SpriteText>().color;
+		GetComponent<SpriteText>().SetColor(new Color(oldColor.r, oldColor.g, oldColor.b, a));
+	}
+}
