@@ -1,0 +1,79 @@
+// Stand-in for EZ GUI's simple controls: UIButton, BTButton (the bordered, tiled button),
+// UIProgressBar, UISlider and UITextField.
+using UnityEngine;
+
+public class UIButton : AutoSpriteControlBase
+{
+}
+
+public class BTButton : UIButton
+{
+}
+
+/// <summary>
+/// A bar filled to Value, kept in [0, 1].
+/// </summary>
+public class UIProgressBar : AutoSpriteControlBase
+{
+	[SerializeField]
+	private float m_value;
+
+	public float Value
+	{
+		get { return m_value; }
+		set { m_value = Mathf.Clamp01(value); }
+	}
+}
+
+/// <summary>
+/// A slider whose Value is kept in [0, 1]; a change fires the value-changed delegates.
+/// </summary>
+public class UISlider : AutoSpriteControlBase
+{
+	[SerializeField]
+	private float m_value;
+
+	public float Value
+	{
+		get { return m_value; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v != m_value)
+			{
+				m_value = v;
+				ValueChanged();
+			}
+		}
+	}
+}
+
+/// <summary>
+/// A text entry field. The player types with SimulateTyping.
+/// </summary>
+public class UITextField : AutoSpriteControlBase
+{
+	[SerializeField]
+	private string text = "";
+
+	public string Text
+	{
+		get { return text; }
+		set { text = value; }
+	}
+
+	/// <summary>
+	/// Text typed into the field: replaces its text and fires the value-changed delegates.
+	/// Returns false, doing nothing, when the field does not take input.
+	/// </summary>
+	public bool SimulateTyping( string typed )
+	{
+		if (!AcceptsInput)
+		{
+			return false;
+		}
+		text = typed;
+		ValueChanged();
+		return true;
+	}
+}

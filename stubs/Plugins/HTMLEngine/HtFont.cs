@@ -1,0 +1,44 @@
+// Stands in for the HTMLEngine plug-in core: the font base class that the game's HtmlFont
+// subclasses; the compiler measures words with it and has it draw each text run.
+using UnityEngine;
+
+namespace HTMLEngine
+{
+	public abstract class HtFont
+	{
+		public string Face { get; private set; }
+		public int Size { get; private set; }
+		public bool Bold { get; private set; }
+		public bool Italic { get; private set; }
+
+		protected HtFont(string face, int size, bool bold, bool italic)
+		{
+			Face = face;
+			Size = size;
+			Bold = bold;
+			Italic = italic;
+		}
+
+		/// <summary>
+		/// Height of one line of text.
+		/// </summary>
+		public abstract float LineSpacing { get; }
+
+		/// <summary>
+		/// Width of the space between two words.
+		/// </summary>
+		public abstract float WhiteSize { get; }
+
+		public abstract HtSize Measure(string text);
+
+		public abstract void Draw(HtRect rect, HtColor color, string text);
+
+		/// <summary>
+		/// The engine's Instantiate, which a font's Draw uses to clone its text object.
+		/// </summary>
+		protected static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return Object.Instantiate(original, position, rotation);
+		}
+	}
+}
