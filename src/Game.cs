@@ -492,7 +492,7 @@ public class Game : MonoBehaviour
 
 	private void ShowSummaryPanel()
 	{
-		if(SummaryPanel.Instance.GetState() != PopupPanelBase.State.Hidden)
+		if(SummaryPanel.Instance.GetState() != SummaryPanel.State.HIDDEN)
 			return;
 
 		animOver = true;
