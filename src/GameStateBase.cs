@@ -53,8 +53,23 @@ public class GameStateBase
 	/// </summary>
 	public static int			currentLevel = -1;
 	public static int			imageId;
-	public static bool			sound = true;
-	public static bool			vibration = true;
+	private static bool			soundOn = true;
+	private static bool			vibrationOn = true;
+
+	/// <summary>
+	/// Settings are saved as soon as they change, so a toggle in the menu survives a restart.
+	/// </summary>
+	public static bool sound
+	{
+		get { return soundOn; }
+		set { soundOn = value; SaveResults(); }
+	}
+
+	public static bool vibration
+	{
+		get { return vibrationOn; }
+		set { vibrationOn = value; SaveResults(); }
+	}
 
 	//
 	// methods
@@ -104,8 +119,8 @@ public class GameStateBase
 		}
 
 		imageId = (int) save.GetNumber("imageId");
-		sound = save.GetBoolean("sound");
-		vibration = save.GetBoolean("vibration");
+		soundOn = save.GetBoolean("sound");
+		vibrationOn = save.GetBoolean("vibration");
 		AudioListener.volume = sound ? 1 : 0;
 		GameState.Load(save);
 	}
