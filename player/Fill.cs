@@ -91,6 +91,8 @@ namespace Player
 				return ComponentFor(owner, f.Name, type);
 			if (type == typeof(Material))
 				return new Material(Shader.Find("Diffuse"));
+			if (type == typeof(AudioClip))
+				return AudioClip.Create(f.Name, 44100, 1, 44100, false, false);
 			if (type == typeof(Texture2D) || type == typeof(Texture))
 				return new Texture2D(4, 4);
 			if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)

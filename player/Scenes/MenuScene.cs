@@ -34,6 +34,9 @@ namespace Player
 			menuState = Kit.Add<MenuState>("MenuState");
 			Transform root = menuState.transform;
 			menuState.backgroundMusic = menuState.gameObject.AddComponent<AudioSource>();
+			menuState.backgroundMusic.clip = AudioClip.Create("Music", 44100 * 60, 1, 44100, false, false);
+			menuState.backgroundMusic.loop = true;
+			menuState.backgroundMusic.playOnAwake = false;
 			menuState.quadPrefab = Kit.Prefab("Quad", o => o.AddComponent<MeshRenderer>());
 			panelManager = Kit.Add<UIPanelManager>("Menu", root);
 			menuState.menuPanelManager = panelManager;

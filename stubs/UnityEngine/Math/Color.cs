@@ -108,11 +108,6 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public static Color32 Lerp(Color32 a, Color32 b, float t)
-		{
-			return Color.Lerp(a, b, t);
-		}
-
 		public static implicit operator Color32(Color c)
 		{
 			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));

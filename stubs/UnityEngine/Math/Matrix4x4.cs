@@ -86,14 +86,6 @@ namespace UnityEngine
 			this[3, i] = v.w;
 		}
 
-		public void SetRow(int i, Vector4 v)
-		{
-			this[i, 0] = v.x;
-			this[i, 1] = v.y;
-			this[i, 2] = v.z;
-			this[i, 3] = v.w;
-		}
-
 		public static Matrix4x4 Scale(Vector3 v)
 		{
 			Matrix4x4 m = new Matrix4x4();
@@ -118,8 +110,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
 		/// <summary>OpenGL-style projection for a camera looking down -z, clip z in -1..1.</summary>
 		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
@@ -143,22 +133,6 @@ namespace UnityEngine
 			m.m13 = -(top + bottom) / (top - bottom);
 			m.m23 = -(zFar + zNear) / (zFar - zNear);
 			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-				{
-					for (int c = 0; c < 4; c++)
-					{
-						t[r, c] = this[c, r];
-					}
-				}
-				return t;
-			}
 		}
 
 		public Matrix4x4 inverse { get { return Inverse(this); } }

@@ -25,7 +25,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public int renderQueue = 2000;
 		private Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		private Dictionary<string, float> floats = new Dictionary<string, float>();
 		private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
@@ -46,7 +45,6 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			renderQueue = source.renderQueue;
 			colors = new Dictionary<string, Color>(source.colors);
 			floats = new Dictionary<string, float>(source.floats);
 			textures = new Dictionary<string, Texture>(source.textures);
@@ -81,11 +79,6 @@ namespace UnityEngine
 		{
 			get { return GetTextureScale("_MainTex"); }
 			set { SetTextureScale("_MainTex", value); }
-		}
-
-		public bool HasProperty(string propertyName)
-		{
-			return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
 		}
 
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }

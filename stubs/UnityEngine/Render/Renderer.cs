@@ -91,9 +91,7 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0];
-		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
-		public Vector2[] uv2 = new Vector2[0];
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
 		public Bounds bounds;
@@ -106,9 +104,7 @@ namespace UnityEngine
 		public void Clear()
 		{
 			vertices = new Vector3[0];
-			normals = new Vector3[0];
 			uv = new Vector2[0];
-			uv2 = new Vector2[0];
 			colors = new Color[0];
 			triangles = new int[0];
 		}
@@ -126,24 +122,6 @@ namespace UnityEngine
 				b.Encapsulate(v);
 			}
 			bounds = b;
-		}
-
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				Vector3 a = vertices[triangles[i]];
-				Vector3 face = Vector3.Cross(vertices[triangles[i + 1]] - a, vertices[triangles[i + 2]] - a);
-				n[triangles[i]] += face;
-				n[triangles[i + 1]] += face;
-				n[triangles[i + 2]] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-			{
-				n[i].Normalize();
-			}
-			normals = n;
 		}
 	}
 
@@ -163,9 +141,7 @@ namespace UnityEngine
 					{
 						copy.name = sharedMesh.name + " Instance";
 						copy.vertices = (Vector3[])sharedMesh.vertices.Clone();
-						copy.normals = (Vector3[])sharedMesh.normals.Clone();
 						copy.uv = (Vector2[])sharedMesh.uv.Clone();
-						copy.uv2 = (Vector2[])sharedMesh.uv2.Clone();
 						copy.colors = (Color[])sharedMesh.colors.Clone();
 						copy.triangles = (int[])sharedMesh.triangles.Clone();
 						copy.bounds = sharedMesh.bounds;

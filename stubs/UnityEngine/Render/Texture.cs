@@ -63,7 +63,6 @@ namespace UnityEngine
 		public override int width { get { return w; } }
 		public override int height { get { return h; } }
 		public TextureFormat format { get { return fmt; } }
-		public int mipmapCount { get { return 1; } }
 
 		private int Wrap(int v, int size)
 		{
@@ -112,16 +111,6 @@ namespace UnityEngine
 			return GetPixels();
 		}
 
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-			{
-				System.Array.Copy(pixels, (y + j) * w + x, block, j * blockWidth, blockWidth);
-			}
-			return block;
-		}
-
 		public void SetPixels(Color[] colors)
 		{
 			SetPixels(colors, 0);
@@ -130,32 +119,6 @@ namespace UnityEngine
 		public void SetPixels(Color[] colors, int miplevel)
 		{
 			System.Array.Copy(colors, pixels, System.Math.Min(colors.Length, pixels.Length));
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-			{
-				System.Array.Copy(colors, j * blockWidth, pixels, (y + j) * w + x, blockWidth);
-			}
-		}
-
-		public Color32[] GetPixels32()
-		{
-			Color32[] c = new Color32[pixels.Length];
-			for (int i = 0; i < c.Length; i++)
-			{
-				c[i] = pixels[i];
-			}
-			return c;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			for (int i = 0; i < colors.Length && i < pixels.Length; i++)
-			{
-				pixels[i] = colors[i];
-			}
 		}
 
 		/// <summary>Uploads to the GPU in Unity; the pixels here are always current, so nothing to do.</summary>
@@ -167,10 +130,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-		{
-		}
-
 		/// <summary>Changes the size; the pixel contents become undefined (cleared here), as in Unity.</summary>
 		public bool Resize(int width, int height)
 		{
@@ -178,12 +137,6 @@ namespace UnityEngine
 			h = height;
 			pixels = new Color[w * h];
 			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			fmt = format;
-			return Resize(width, height);
 		}
 
 		/// <summary>Replaces size and contents with a decoded PNG or JPG; false (and unchanged) for bad data.</summary>
@@ -261,18 +214,10 @@ namespace UnityEngine
 		public override int width { get { return w; } set { w = value; } }
 		public override int height { get { return h; } set { h = value; } }
 
-		public bool IsCreated() { return created; }
-		private bool created;
-
+		/// <summary>Allocates the target on the GPU in Unity; nothing to allocate here.</summary>
 		public bool Create()
 		{
-			created = true;
 			return true;
-		}
-
-		public void Release()
-		{
-			created = false;
 		}
 	}
 }
