@@ -43,6 +43,7 @@ public class HTMLText : MonoBehaviour
 	void Start ()
 	{
 		linkClickStarted = false;
+		CreateGUIElements();
 	}
 	
 	void Update ()
