@@ -58,11 +58,11 @@ namespace Player
 			g.hpEmptyImage = B("HpEmpty", g.hpProgressBar.transform, 0f, 0f, 160f, 24f);
 			g.hpIconRedImage = B("HpIconRed", g.hpProgressBar.transform, -100f, 0f, 40f, 40f);
 			g.objectiveProgressBar = Bar("ObjectiveBar", t, 35f, 320f, 600f);
-			g.objectiveProgressBarBorder = Kit.Control<BTButton>("ObjectiveBarBorder", t);
+			g.objectiveProgressBarBorder = Kit.Control<BTButton>("ObjectiveBorder", t);
 			g.objectiveProgressBarBorder.transform.localPosition = new Vector3(35f, 320f, 1f);
 			g.objectiveEmptyImage = B("ObjectiveEmpty", g.objectiveProgressBar.transform, 0f, 0f, 600f, 24f);
 			g.objectiveSpriteText = Text("ObjectiveText", g.objectiveProgressBar.transform, 0f, 0f);
-			g.pipeImage = B("Pipe", g.objectiveProgressBar.transform, 0f, 0f, 8f, 32f);
+			g.pipeImage = B("PipeImage", g.objectiveProgressBar.transform, 0f, 0f, 8f, 32f);
 			GatePipe pipe = g.pipeImage.gameObject.AddComponent<GatePipe>();
 			pipe.lightOff = B("LightOff", pipe.transform, 0f, 20f, 12f, 12f);
 			pipe.lightHit = B("LightHit", pipe.transform, 0f, 20f, 12f, 12f);
@@ -79,17 +79,17 @@ namespace Player
 
 			// Bottom: arrows, nitro button and the tap areas (RaceGUI sizes and places the arrow areas itself).
 			g.bottomBg = B("BottomBg", t, 0f, -320f, 1280f, 80f);
-			g.arrowLeftButton = B("ArrowLeft", t, -400f, -280f, 120f, 120f);
-			g.arrowRightButton = B("ArrowRight", t, 400f, -280f, 120f, 120f);
+			g.arrowLeftButton = B("ArrowLeftButton", t, -400f, -280f, 120f, 120f);
+			g.arrowRightButton = B("ArrowRightButton", t, 400f, -280f, 120f, 120f);
 			g.leftArrowArea = B("LeftArrowArea", t, -1f, -60f, 1f, 560f, "OnLeftArrowPressed");
 			g.rightArrowArea = B("RightArrowArea", t, 1f, -60f, 1f, 560f, "OnRightArrowPressed");
 			g.nitroArea = B("NitroArea", t, 0f, -200f, 256f, 320f, "OnNitroPressed");
 			foreach (UIButton area in new[] { g.leftArrowArea, g.rightArrowArea, g.nitroArea })
 				area.gameObject.AddComponent<MeshRenderer>();
 			Transform nitro = Kit.Obj("Nitro", t, 0f, -260f).transform;
-			g.nitroButtonWhite = B("NitroWhite", nitro, 0f, 0f, 180f, 180f);
-			g.nitroButtonPressed = B("NitroPressed", nitro, 0f, 0f, 160f, 160f);
-			g.nitroButtonReleased = B("NitroReleased", nitro, 0f, 0f, 160f, 160f);
+			g.nitroButtonWhite = B("NitroButtonWhite", nitro, 0f, 0f, 180f, 180f);
+			g.nitroButtonPressed = B("NitroButtonPressed", nitro, 0f, 0f, 160f, 160f);
+			g.nitroButtonReleased = B("NitroButtonReleased", nitro, 0f, 0f, 160f, 160f);
 
 			// Powerup icons with their timers, in the order of RaceGUI's powerup ids.
 			Transform powerups = Kit.Obj("Powerups", t, 0f, 200f).transform;
@@ -98,8 +98,7 @@ namespace Player
 			g.powerupsTime = new SpriteText[powerupNames.Length];
 			for (int i = 0; i < powerupNames.Length; i++)
 			{
-				g.powerups[i] = Kit.Obj(powerupNames[i], powerups);
-				B("Icon", g.powerups[i].transform, 0f, 0f, 80f, 80f);
+				g.powerups[i] = B("Powerup" + powerupNames[i], powerups, 0f, 0f, 80f, 80f).gameObject;
 				g.powerupsTime[i] = Text("Time", g.powerups[i].transform, 0f, -60f);
 			}
 
@@ -107,8 +106,8 @@ namespace Player
 			g.countdown2 = B("Countdown2", t, 0f, 0f, 256f, 256f);
 			g.countdown1 = B("Countdown1", t, 0f, 0f, 256f, 256f);
 			g.countdown0 = B("Countdown0", t, 0f, 0f, 256f, 256f);
-			g.audioCountdown = Kit.Add<AudioSource>("CountdownSound", t);
-			g.endOfTimeText = Text("EndOfTimeText", t, 0f, 100f, "Time is up!").gameObject.AddComponent<EndOfTimeText>();
+			g.audioCountdown = Kit.Add<AudioSource>("Countdown", t);
+			g.endOfTimeText = Text("EndOfTimeText", t, 0f, 100f, "Time's up!").gameObject.AddComponent<EndOfTimeText>();
 			g.carPopupText = Kit.Prefab("CarPopupText", o => o.AddComponent<SpriteText>().characterSize = 30f).GetComponent<SpriteText>();
 
 			// The nitro / slow motion frame round the screen.
@@ -124,28 +123,27 @@ namespace Player
 			// (as numbered in Levels.txt) and four captions beside them.
 			g.tutorial = Kit.Obj("Tutorial", t);
 			Transform tt = g.tutorial.transform;
-			B("TutorialBg", tt, 0f, 0f, 800f, 560f);
-			g.tutorialButtonNext = B("NextButton", tt, 0f, -230f, 200f, 80f, "Delegate_NextTutorial").gameObject;
-			g.tutorialButtonStart = B("StartButton", tt, 0f, -230f, 200f, 80f, "Delegate_SkipTutorial").gameObject;
-			g.tutorialNitro = Kit.Obj("NitroPage", tt);
-			g.tutorialNitroText = Text("Text", g.tutorialNitro.transform, 0f, 0f);
-			g.tutorialDestruction = Kit.Obj("DestructionPage", tt);
-			g.tutorialDestructionText = Text("Text", g.tutorialDestruction.transform, 0f, 0f);
-			g.tutorialGates = Kit.Obj("GatesPage", tt);
-			g.tutorialGatesText = Text("Text", g.tutorialGates.transform, 0f, 0f);
-			g.tutorialCollect = Kit.Obj("CollectPage", tt);
-			g.tutorialCollectCaption = Text("Caption", g.tutorialCollect.transform, 0f, 220f);
-			g.tutorialAvoid = Kit.Obj("AvoidPage", tt);
-			g.tutorialAvoidCaption = Text("Caption", g.tutorialAvoid.transform, 0f, 220f);
-			Transform items = Kit.Obj("Items", tt, -150f, 0f).transform;
+			B("TutorialBackground", tt, 0f, 0f, 800f, 560f);
+			g.tutorialButtonNext = B("TutorialNextButton", tt, 0f, -230f, 200f, 80f, "Delegate_NextTutorial").gameObject;
+			g.tutorialButtonStart = B("TutorialStartButton", tt, 0f, -230f, 200f, 80f, "Delegate_SkipTutorial").gameObject;
+			g.tutorialNitro = Kit.Obj("TutorialNitro", tt);
+			g.tutorialNitroText = Text("NitroText", g.tutorialNitro.transform, 0f, 0f);
+			g.tutorialDestruction = Kit.Obj("TutorialDestruction", tt);
+			g.tutorialDestructionText = Text("DestructionText", g.tutorialDestruction.transform, 0f, 0f);
+			g.tutorialGates = Kit.Obj("TutorialGates", tt);
+			g.tutorialGatesText = Text("GatesText", g.tutorialGates.transform, 0f, 0f);
+			g.tutorialCollect = Kit.Obj("TutorialCollect", tt);
+			g.tutorialCollectCaption = Text("CollectCaption", g.tutorialCollect.transform, 0f, 220f);
+			g.tutorialAvoid = Kit.Obj("TutorialAvoid", tt);
+			g.tutorialAvoidCaption = Text("AvoidCaption", g.tutorialAvoid.transform, 0f, 220f);
+			Transform items = Kit.Obj("TutorialItems", tt, -150f, 0f).transform;
 			string[] itemNames = { "Coin", "Bomb", "FirstAidKit", "Invulnerability", "JumpLeft", "JumpRight", "LessTime", "MoreTime", "Nitro", "NoControl", "SloMo", "SwitchedSteering" };
 			g.tutorialItems = new Transform[itemNames.Length];
 			for (int i = 0; i < itemNames.Length; i++)
-				g.tutorialItems[i] = Kit.Obj(itemNames[i], items).transform;
-			Transform itemTexts = Kit.Obj("ItemTexts", tt, 50f, 0f).transform;
+				g.tutorialItems[i] = Kit.Obj("TutorialItem" + itemNames[i], items).transform;
 			g.tutorialItemsTexts = new SpriteText[4];
 			for (int i = 0; i < 4; i++)
-				g.tutorialItemsTexts[i] = Text("ItemText" + (i + 1), itemTexts, 0f, 0f);
+				g.tutorialItemsTexts[i] = Text("ItemText" + (i + 1), tt, 50f, 0f);
 			System.Collections.Generic.List<SpriteText> texts = new System.Collections.Generic.List<SpriteText>(g.tutorialItemsTexts);
 			texts.AddRange(new[] { g.tutorialNitroText, g.tutorialDestructionText, g.tutorialGatesText, g.tutorialCollectCaption, g.tutorialAvoidCaption });
 			g.tutorialTexts = texts.ToArray();
