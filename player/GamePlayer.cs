@@ -50,7 +50,13 @@ namespace Player
 					GUI.Click(rest);
 					break;
 				case "wait":
-					Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+					// Frames take no real time: each waits for the server's answers to requests made so far.
+					int frames = Math.Max(1, (int)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / Engine.FrameTime - 1e-3));
+					for (int i = 0; i < frames; i++)
+					{
+						WWW.WaitAll(10000);
+						Engine.Step();
+					}
 					return;
 				case "show":
 					Console.Write(Show(rest));

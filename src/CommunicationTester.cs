@@ -147,7 +147,7 @@ public class CommunicationTester : MonoBehaviour
 			}
 			y+=20;
 			Communication.HighscoreRecord hr_p = communication.GetHighscoresData().playerRecord;
-			GUI.Label( new Rect(x, y, 200, 30), "**"+hr_p.rank+")"+"pts: "+hr_p.points+", login: "+hr_p.nick+"**");
+			if(hr_p != null) GUI.Label( new Rect(x, y, 200, 30), "**"+hr_p.rank+")"+"pts: "+hr_p.points+", login: "+hr_p.nick+"**");
 			y+=30;
 		}
 

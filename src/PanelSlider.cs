@@ -38,6 +38,8 @@ public class PanelSlider : MonoBehaviour
 	{
 		// A later panel comes in from the right, an earlier one from the left.
 		float from = panel > currentPanel ? SLIDE_DISTANCE : (panel < currentPanel ? -SLIDE_DISTANCE : 0f);
+		// A panel the menu has destroyed (the prize panel of a game without a prize) is left out.
+		panels.RemoveAll(p => p == null);
 		currentPanel = panel;
 		for( int i = 0; i < panels.Count; ++i )
 		{

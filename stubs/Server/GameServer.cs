@@ -140,7 +140,7 @@ public sealed class GameServer : IDisposable
 			return Reply("BAD_NICK_LENGTH");
 		if (!Regex.IsMatch(nick, "^[A-Za-z0-9_]+$"))
 			return Reply("BAD_NICK_LETTERS");
-		if (password.Length < 4)
+		if (password.Length < 6)
 			return Reply("BAD_PASSWORD");
 		if (users.Exists(u => Same(u.Nick, nick) || Same(u.Mail, mail)))
 			return Reply("NICK_OR_MAIL_NOT_UNIQUE");

@@ -1,5 +1,5 @@
 // Stands in for the game's online server and the statistics server: starts GameServer on the port
-// of "serverUrl" in src/Resources/Env.txt (or --port N) and runs until Ctrl+C or the end of input.
+// of "serverUrl" in src/Resources/Env.txt (or --port N) and runs until Ctrl+C or SIGTERM.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -15,22 +15,14 @@ internal static class Program
 		using (GameServer server = new GameServer(port, Path.Combine(AppContext.BaseDirectory, "seed.json")))
 		{
 			server.Start();
-			Console.WriteLine("Server on http://127.0.0.1:" + port + "/ (Ctrl+C or end of input stops it)");
+			Console.WriteLine("Server on http://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
 			ManualResetEvent stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (sender, e) =>
 			{
 				e.Cancel = true;
 				stop.Set();
 			};
-			Thread input = new Thread(() =>
-			{
-				while (Console.In.ReadLine() != null)
-				{
-				}
-				stop.Set();
-			});
-			input.IsBackground = true;
-			input.Start();
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
 			stop.WaitOne();
 		}
 	}
