@@ -31,6 +31,21 @@ namespace UnityEngine
 			get { return TransformBox(transform, Vector3.zero, Vector3.one); }
 		}
 
+		/// <summary>World box as a centre and three half-edge vectors; a collider without a local box gives its
+		/// axis-aligned one.</summary>
+		internal virtual Vector3[] OrientedBox()
+		{
+			Bounds b = bounds;
+			return new[] { b.center, new Vector3(b.extents.x, 0f, 0f), new Vector3(0f, b.extents.y, 0f), new Vector3(0f, 0f, b.extents.z) };
+		}
+
+		internal static Vector3[] OrientedBox(Transform t, Vector3 center, Vector3 size)
+		{
+			Vector3 c = t.TransformPoint(center);
+			Vector3 e = size * 0.5f;
+			return new[] { c, t.TransformPoint(center + new Vector3(e.x, 0f, 0f)) - c, t.TransformPoint(center + new Vector3(0f, e.y, 0f)) - c, t.TransformPoint(center + new Vector3(0f, 0f, e.z)) - c };
+		}
+
 		/// <summary>World AABB of the local box (center, size) under transform t.</summary>
 		internal static Bounds TransformBox(Transform t, Vector3 center, Vector3 size)
 		{
@@ -53,6 +68,11 @@ namespace UnityEngine
 		public override Bounds bounds
 		{
 			get { return TransformBox(transform, center, size); }
+		}
+
+		internal override Vector3[] OrientedBox()
+		{
+			return OrientedBox(transform, center, size);
 		}
 	}
 

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.Physics, ForceMode and RaycastHit: plain physics over world boxes. Each fixed step
 // (Physics.Simulate, called by the engine loop) moves every non-kinematic Rigidbody, then sends OnTriggerEnter
-// to both objects of each collider pair whose boxes start to overlap, as Unity does for triggers: at least one
-// collider is a trigger, at least one has a Rigidbody, they do not belong to the same Rigidbody, and the pair
-// (or their layers) is not ignored. Solid bodies do not push each other apart.
+// to both objects of each collider pair whose boxes (a box collider's turns with its object) start to overlap,
+// as Unity does for triggers: at least one collider is a trigger, at least one has a Rigidbody, they do not
+// belong to the same Rigidbody, and the pair (or their layers) is not ignored. Solid bodies do not push each
+// other apart.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -159,7 +160,7 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					if (ignoredPairs.Contains((a, b)) || ignoredLayers[a.gameObject.layer, b.gameObject.layer] || !Overlap(boxes[i], boxes[j]))
+					if (ignoredPairs.Contains((a, b)) || ignoredLayers[a.gameObject.layer, b.gameObject.layer] || !Overlap(boxes[i], boxes[j]) || !Overlap(a.OrientedBox(), b.OrientedBox()))
 					{
 						continue;
 					}
@@ -191,6 +192,32 @@ namespace UnityEngine
 			Vector3 bmin = b.min;
 			Vector3 bmax = b.max;
 			return amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z;
+		}
+
+		/// <summary>Whether two oriented boxes (centre, three half-edge vectors) overlap: no separating axis among
+		/// their edge directions and the cross products of those.</summary>
+		private static bool Overlap(Vector3[] a, Vector3[] b)
+		{
+			Vector3 d = b[0] - a[0];
+			for (int i = 1; i < 4; i++)
+			{
+				if (Separates(a[i], a, b, d) || Separates(b[i], a, b, d))
+					return false;
+				for (int j = 1; j < 4; j++)
+					if (Separates(Vector3.Cross(a[i], b[j]), a, b, d))
+						return false;
+			}
+			return true;
+		}
+
+		private static bool Separates(Vector3 axis, Vector3[] a, Vector3[] b, Vector3 d)
+		{
+			if (axis.sqrMagnitude < 1e-8f)
+				return false;
+			float reach = 0f;
+			for (int i = 1; i < 4; i++)
+				reach += Mathf.Abs(Vector3.Dot(a[i], axis)) + Mathf.Abs(Vector3.Dot(b[i], axis));
+			return Mathf.Abs(Vector3.Dot(d, axis)) >= reach;
 		}
 
 		/// <summary>Forgets ignored collider pairs and touching pairs and restores gravity, for Engine.Reset (the
