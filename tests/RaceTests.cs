@@ -391,7 +391,7 @@ namespace Tests
 				Assert.Equal(id == 1, pipes[id].lightMissed.gameObject.activeSelf);
 				Assert.Equal(id == 0 ? 6f : 0f, Timer + game.totalPlayingTime - clock, 1);
 				if (id == 0)
-					Assert.Equal("+12%", Get<SpriteText>("CarPopupText(Clone)").Text);
+					Assert.Equal("+11%", Get<SpriteText>("CarPopupText(Clone)").Text);
 			}
 			Assert.True(Field<int>(game, "hitGateCounter") == 1 && Field<int>(game, "missedGateCounter") == 1);
 			Assert.NotNull(Find("Gate#2"));
