@@ -40,7 +40,7 @@ namespace Player
 			return label;
 		}
 
-		private static RaceGUI RaceGui(Camera guiCamera, Camera carCamera, Transform car)
+		internal static RaceGUI RaceGui(Camera guiCamera, Camera carCamera, Transform car)
 		{
 			RaceGUI gui = Kit.Add<RaceGUI>("RaceGUI", guiCamera.transform);
 			gui.transform.localPosition = new Vector3(0f, 0f, 10f);
