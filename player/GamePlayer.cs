@@ -87,19 +87,36 @@ namespace Player
 			return o.transform.parent == null ? o.name : PathOf(o.transform.parent.gameObject) + "/" + o.name;
 		}
 
-		/// <summary>Taps the active control whose object has that name or path.</summary>
+		/// <summary>
+		/// Taps the active control whose object has that name or path as a finger would: a touch and a release at its
+		/// screen point, which the scene's UIManager takes. A control off screen or behind another is not reached.
+		/// </summary>
 		public static void Tap(string nameOrPath)
 		{
+			string why = "no active control named " + nameOrPath;
 			foreach (GameObject o in FindAll(nameOrPath).Where(o => o.activeInHierarchy))
 			{
 				AutoSpriteControlBase control = o.GetComponent<AutoSpriteControlBase>();
-				if (control != null)
+				Vector3? point = control != null ? UIManager.ScreenPoint(control) : null;
+				if (point == null)
 				{
-					control.SimulateTap();
+					if (control != null)
+						why = nameOrPath + " has no size on the screen";
+					continue;
+				}
+				bool onScreen = new Rect(0f, 0f, Screen.width, Screen.height).Contains(point.Value);
+				AutoSpriteControlBase front = onScreen ? UIManager.ControlAt(point.Value) : null;
+				if (front == control)
+				{
+					Input.SetMouseButton(true, point.Value);
+					Engine.Step();
+					Input.SetMouseButton(false, point.Value);
 					return;
 				}
+				why = string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0}, {2:0}) is {3}", nameOrPath, point.Value.x, point.Value.y,
+					!onScreen ? "off screen" : front != null ? "behind " + PathOf(front.gameObject) : "hidden or out of its list's view");
 			}
-			throw new ArgumentException("no active control named " + nameOrPath);
+			throw new ArgumentException(why);
 		}
 
 		/// <summary>Text into a UITextField of that name, else into an OnGUI text field.</summary>

@@ -36,6 +36,14 @@ namespace Player
 			return Control<UIButton>(name, parent, script, method);
 		}
 
+		/// <summary>Places the sprite at x, y (its z kept) with that size, as the editor's scene lays it out.</summary>
+		public static T At<T>(this T sprite, float x, float y, float w, float h) where T : SpriteRoot
+		{
+			sprite.transform.localPosition = new Vector3(x, y, sprite.transform.localPosition.z);
+			sprite.SetSize(w, h);
+			return sprite;
+		}
+
 		public static SpriteText Text(string name, Transform parent, string text = "")
 		{
 			SpriteText t = Add<SpriteText>(name, parent);

@@ -80,7 +80,7 @@ namespace Tests
 			Assert.True(Find("ColorPadlock4").activeSelf);
 			Do("tap ColorButton3");
 			Assert.Equal(state.CAR_COLOR_3, Paint("Car1"));
-			Do("tap ColorButton4");
+			Do("tap ColorPadlock4");
 			Assert.Equal(state.CAR_COLOR_3, Paint("Car1"));
 			Do("tap NextButton", "tap ColorButton2");
 			Assert.NotEqual(state.CAR_COLOR_2, Paint("Car2"));

@@ -37,7 +37,7 @@ namespace Tests
 				return;
 			while (Find("TutorialNextButton").activeInHierarchy)
 				Do("tap TutorialNextButton");
-			Do("tap TutorialStartButton", "wait 4");
+			Do("tap TutorialStartButton", "wait 4.1");
 			Assert.True(game.IsCameraStartAnimFinished());
 			Take();
 		}
@@ -230,6 +230,26 @@ namespace Tests
 			Assert.Equal(new Vector3(-125f, -250f, 0f), Find("GoToMenuContainer").transform.localPosition);
 			Assert.Equal(0f, Find("Star1").transform.localScale.x);
 			Assert.Equal(0, Balance);
+		}
+
+		[Fact]
+		public void ATouchReachesTheSteeringAreaUnderItAndTheLostRacesNextButtonIsOutOfReach()
+		{
+			Race(0);
+			int lane = game.track.GetLaneNumber(game.carController.GetCrossAlpha());
+			Do("touch 100 200", "release 100 200", "wait 0.5");
+			Assert.Equal(lane - 1, game.track.GetLaneNumber(game.carController.GetCrossAlpha()));
+			Do("touch 1180 200", "release 1180 200", "wait 0.5");
+			Assert.Equal(lane, game.track.GetLaneNumber(game.carController.GetCrossAlpha()));
+			Wallet(0);
+			game.carState.AddDamage(1000f);
+			Do("wait 6.2");
+			Summary();
+			Do("wait 1.5");
+			Assert.Contains("off screen", Assert.Throws<System.ArgumentException>(() => Do("tap NextButton")).Message);
+			Do("wait 1");
+			Assert.Equal(0, GameStateBase.currentLevel);
+			Assert.Equal("Gameplay", Application.loadedLevelName);
 		}
 
 		[Fact]

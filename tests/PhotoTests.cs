@@ -19,7 +19,7 @@ namespace Tests
 			GameStateBase.SaveResults();
 			Session.Login("speedy@example.com", "hash", 7, nick);
 			Restart("Menu");
-			Do("wait 2.5", "tap HighscoreButton", "tap ResultsSlider/NextButton", "tap ResultsSlider/NextButton");
+			Do("wait 2.5", "tap HighscoreButton", "tap ResultsSlider/NextButton", "tap ResultsSlider/NextButton", "wait 0.3");
 		}
 
 		private static Texture PhotoTexture => Find("Display/Photo").renderer.material.mainTexture;
@@ -70,7 +70,7 @@ namespace Tests
 			Assert.Equal(640, ReadPng("TrophyPhoto.png").width);
 
 			Restart("Menu");
-			Do("wait 2.5", "tap HighscoreButton", "tap ResultsSlider/NextButton", "tap ResultsSlider/NextButton");
+			Do("wait 2.5", "tap HighscoreButton", "tap ResultsSlider/NextButton", "tap ResultsSlider/NextButton", "wait 0.3");
 			Texture2D again = Assert.IsType<Texture2D>(PhotoTexture);
 			Assert.Equal(480, again.height);
 			Assert.Equal(new Color32(255, 0, 0, 255).ToString(), ((Color32)(again.GetPixel(639, 0) - new Color(0f, 0f, again.GetPixel(639, 0).b, 0f))).ToString());

@@ -87,6 +87,9 @@ namespace Player
 			gui.leftArrowArea = Sprite("LeftArrowArea", t, -1f, -160f, 1f, 400f, gui, "OnLeftArrowPressed");
 			gui.rightArrowArea = Sprite("RightArrowArea", t, 1f, -160f, 1f, 400f, gui, "OnRightArrowPressed");
 			gui.nitroArea = Sprite("NitroArea", t, 0f, -250f, 256f, 220f, gui, "OnNitroPressed");
+			// The areas take the touches in front of the arrow and nitro sprites that they cover.
+			foreach (UIButton area in new[] { gui.leftArrowArea, gui.rightArrowArea, gui.nitroArea })
+				area.transform.localPosition += new Vector3(0f, 0f, -0.5f);
 			gui.arrowLeftButton = Sprite("ArrowLeftButton", t, -450f, -280f, 128f, 128f);
 			gui.arrowRightButton = Sprite("ArrowRightButton", t, 450f, -280f, 128f, 128f);
 			gui.nitroButtonReleased = Sprite("NitroButtonReleased", t, 0f, -280f, 128f, 128f);
@@ -118,7 +121,8 @@ namespace Player
 		/// for each item type and four captions beside the slots.</summary>
 		private static void Tutorial(RaceGUI gui)
 		{
-			Transform t = Kit.Obj("Tutorial", gui.transform).transform;
+			// In front of the steering areas, which it covers.
+			Transform t = Kit.Obj("Tutorial", gui.transform, 0f, 0f, -1f).transform;
 			gui.tutorial = t.gameObject;
 			Sprite("TutorialBackground", t, 0f, 0f, 800f, 500f);
 			gui.tutorialNitro = Kit.Obj("TutorialNitro", t);

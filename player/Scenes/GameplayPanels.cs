@@ -48,11 +48,12 @@ namespace Player
 			pause.goToMenuButton = Sprite("GoToMenuButton", stuff, -275f, -70f, 300f, 70f, pause, "Delegate_GoToMenu");
 			Label("Caption", pause.goToMenuButton.transform, 0f, 0f, "Menu");
 			pause.vibrationButton = Sprite("VibrationButton", stuff, -335f, -150f, 70f, 70f, pause, "Delegate_ToggleVibration");
-			pause.vibrationOnButton = Sprite("VibrationOn", pause.vibrationButton.transform, 0f, 0f, 64f, 64f);
-			pause.vibrationOffButton = Sprite("VibrationOff", pause.vibrationButton.transform, 0f, 0f, 64f, 64f);
+			// The on and off stickers lie just behind their button, which takes the touch.
+			pause.vibrationOnButton = Sprite("VibrationOn", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.vibrationOffButton = Sprite("VibrationOff", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
 			pause.soundsButton = Sprite("SoundsButton", stuff, -215f, -150f, 70f, 70f, pause, "Delegate_ToggleSounds");
-			pause.soundsOnButton = Sprite("SoundsOn", pause.soundsButton.transform, 0f, 0f, 64f, 64f);
-			pause.soundsOffButton = Sprite("SoundsOff", pause.soundsButton.transform, 0f, 0f, 64f, 64f);
+			pause.soundsOnButton = Sprite("SoundsOn", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.soundsOffButton = Sprite("SoundsOff", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
 
 			// Parked past the right edge until Show slides it in.
 			pause.clientStuff = Kit.Obj("ClientStuff", p, 900f).transform;
@@ -159,11 +160,11 @@ namespace Player
 		}
 
 		/// <summary>A control with its sprite's renderer (the scripts switch it), size and place.</summary>
-		private static UIButton Sprite(string name, Transform parent, float x, float y, float w = 64f, float h = 64f, MonoBehaviour script = null, string method = "")
+		private static UIButton Sprite(string name, Transform parent, float x, float y, float w = 64f, float h = 64f, MonoBehaviour script = null, string method = "", float z = 0f)
 		{
 			UIButton button = Kit.Button(name, parent, script, method);
 			button.gameObject.AddComponent<MeshRenderer>();
-			button.transform.localPosition = new Vector3(x, y, 0f);
+			button.transform.localPosition = new Vector3(x, y, z);
 			button.SetSize(w, h);
 			return button;
 		}

@@ -39,9 +39,9 @@ namespace Player
 			terms.transform.localPosition = new Vector3(0f, -90f, 0f);
 			register.youAccept = Kit.Text("YouAccept", terms.transform, "By registering you accept the");
 			register.termsOfUse = terms.text = Kit.Text("TermsOfUseText", terms.transform, "terms of use");
-			register.termsOfUseButton = Kit.Button("TermsOfUseButton", terms.transform, terms, "ShowTermsOfUse");
-			Kit.Button("ConfirmButton", registerTab.transform, register, "Register").transform.localPosition = new Vector3(-120f, -160f, 0f);
-			Kit.Button("CancelButton", registerTab.transform, register, "Cancel").transform.localPosition = new Vector3(120f, -160f, 0f);
+			register.termsOfUseButton = Kit.Button("TermsOfUseButton", terms.transform, terms, "ShowTermsOfUse").At(0f, 0f, 240f, 40f);
+			Kit.Button("ConfirmButton", registerTab.transform, register, "Register").At(-120f, -160f, 200f, 80f);
+			Kit.Button("CancelButton", registerTab.transform, register, "Cancel").At(120f, -160f, 200f, 80f);
 
 			Tab(tabs, 1, "RegisteringTab", parent, "Registering...").AddComponent<RegisteringState>().popupState = popup;
 			popup.failedState = Failed(tabs, 2, "RegisteringFailedTab", parent, "Registration failed", "");
@@ -56,7 +56,7 @@ namespace Player
 			popup.codeText = Kit.Text("CodeText", prizeTab.transform);
 			popup.descriptionText = Kit.Text("DescriptionText", prizeTab.transform);
 			popup.descriptionText.transform.localPosition = new Vector3(0f, -60f, 0f);
-			Kit.Button("OKButton", prizeTab.transform, popup, "HidePopup").transform.localPosition = new Vector3(0f, -160f, 0f);
+			Kit.Button("OKButton", prizeTab.transform, popup, "HidePopup").At(0f, -160f, 200f, 80f);
 			popup.mailFailedState = Failed(tabs, 11, "MailFailedTab", parent, "Mail failed", "The mail could not be sent.");
 			Tab(tabs, 12, "GettingPrizeTab", parent, "Getting your prize...");
 			popup.tabs = tabs;
@@ -77,7 +77,7 @@ namespace Player
 			GameObject tab = Tab(tabs, index, name, parent, title);
 			FailedState failed = tab.AddComponent<FailedState>();
 			failed.errorText = Kit.Text("ErrorText", tab.transform, error);
-			Kit.Button("OKButton", tab.transform, failed, "OK").transform.localPosition = new Vector3(0f, -160f, 0f);
+			Kit.Button("OKButton", tab.transform, failed, "OK").At(0f, -160f, 200f, 80f);
 			return failed;
 		}
 
@@ -100,7 +100,7 @@ namespace Player
 			prize.descriptionText.transform.localPosition = new Vector3(-400f, 80f, 0f);
 			prize.usageText = Kit.Text("PrizeUsage", page);
 			prize.usageText.transform.localPosition = new Vector3(-400f, 10f, 0f);
-			Kit.Button("ClaimButton", page, prize, "ClaimPrize").transform.localPosition = new Vector3(0f, -150f, 0f);
+			Kit.Button("ClaimButton", page, prize, "ClaimPrize").At(0f, -150f, 240f, 80f);
 			return prize;
 		}
 
@@ -133,9 +133,8 @@ namespace Player
 			leaderboard.yourScoreFrame.transform.localPosition = new Vector3(-250f, -250f, 0f);
 			leaderboard.yourScoreFrame.SetSize(400f, 90f);
 			leaderboard.yourScoreText = Kit.Text("YourScoreText", leaderboard.yourScoreFrame.transform);
-			leaderboard.sendScoreButton = Kit.Button("SendScoreButton", page, popup, "OnSendScore").gameObject;
-			leaderboard.sendScoreButton.transform.localPosition = new Vector3(150f, -250f, 0f);
-			Kit.Button("RegisterButton", page, popup, "ShowRegisterPopup").transform.localPosition = new Vector3(400f, -250f, 0f);
+			leaderboard.sendScoreButton = Kit.Button("SendScoreButton", page, popup, "OnSendScore").At(150f, -250f, 200f, 80f).gameObject;
+			Kit.Button("RegisterButton", page, popup, "ShowRegisterPopup").At(400f, -250f, 200f, 80f);
 		}
 
 		/// <summary>A leaderboard row: its label (coloured by BarColorizer unless highlighted), sticker and texts.</summary>

@@ -39,10 +39,11 @@ namespace Player
 			photo.photoObject = Kit.Button("Photo", display);
 			photo.plateObject = Kit.Quad("Plate", display);
 			photo.plateObject.renderer.material.mainTexture = photo.plateImage;
-			photo.openCameraButton = Kit.Button("OpenCameraButton", display, photo, "OpenCamera");
-			photo.makePhotoButton = Kit.Button("MakePhotoButton", display, photo, "MakePhoto");
-			photo.sendToFriendButton = Kit.Button("SendToFriendButton", display, photo, "SendToFriend");
-			ChangesPanel(Kit.Button("CloseCameraButton", display, photo, "CloseCameraAndGoToMenu"), "MainMenuPanel");
+			// The camera's take-photo button replaces the open-camera button while the camera runs.
+			photo.openCameraButton = Kit.Button("OpenCameraButton", display, photo, "OpenCamera").At(400f, -60f, 240f, 80f);
+			photo.makePhotoButton = Kit.Button("MakePhotoButton", display, photo, "MakePhoto").At(400f, -60f, 240f, 80f);
+			photo.sendToFriendButton = Kit.Button("SendToFriendButton", display, photo, "SendToFriend").At(400f, -160f, 240f, 80f);
+			ChangesPanel(Kit.Button("CloseCameraButton", display, photo, "CloseCameraAndGoToMenu").At(400f, -260f, 240f, 80f), "MainMenuPanel");
 		}
 	}
 }

@@ -83,33 +83,34 @@ namespace Player
 			mainMenu.bgNarrow = Kit.Quad("BgNarrow", t);
 			mainMenu.plate = Kit.Quad("Plate", t);
 
-			UIButton play = Kit.Button("PlayButton", t);
+			UIButton play = Kit.Button("PlayButton", t).At(0f, 0f, 360f, 120f);
 			ChangesPanel(play, "LevelsPanel");
 			menuState.playBg = play;
 			menuState.title = Kit.Text("Title", t);
-			menuState.clientLogoBackground = Kit.Button("ClientLogo", t, mainMenu, "GoToClientWebPage");
+			menuState.clientLogoBackground = Kit.Button("ClientLogo", t, mainMenu, "GoToClientWebPage").At(-480f, 270f, 280f, 120f);
 
-			UIButton arrow = Kit.Button("ArrowToggle", t, mainMenu, "ToggleIcons");
+			// MainMenuState places the arrow and the bottom buttons; the icons stand in a column above the arrow.
+			UIButton arrow = Kit.Button("ArrowToggle", t, mainMenu, "ToggleIcons").At(0f, 0f, 112f, 112f);
 			mainMenu.arrowToggle = arrow.gameObject;
 			mainMenu.moreButton = Kit.Obj("MoreButton", arrow.transform);
 			mainMenu.lessButton = Kit.Obj("LessButton", arrow.transform);
 
 			Transform icons = Kit.Obj("IconPanel", t).transform;
 			mainMenu.iconPanel = icons.gameObject;
-			mainMenu.infoButton = Kit.Button("InfoButton", icons, menuState, "TransitionToInfo");
+			mainMenu.infoButton = Kit.Button("InfoButton", icons, menuState, "TransitionToInfo").At(0f, 110f, 96f, 96f);
 			ChangesPanel(mainMenu.infoButton, "InfoPanel");
-			mainMenu.soundToggle = Kit.Button("SoundToggle", icons, mainMenu, "ToggleSound");
+			mainMenu.soundToggle = Kit.Button("SoundToggle", icons, mainMenu, "ToggleSound").At(0f, 210f, 96f, 96f);
 			mainMenu.SoundStickerOn = Kit.Obj("SoundStickerOn", mainMenu.soundToggle.transform);
 			mainMenu.SoundStickerOff = Kit.Obj("SoundStickerOff", mainMenu.soundToggle.transform);
-			mainMenu.vibrationToggle = Kit.Button("VibrationToggle", icons, mainMenu, "ToggleVibration");
+			mainMenu.vibrationToggle = Kit.Button("VibrationToggle", icons, mainMenu, "ToggleVibration").At(0f, 310f, 96f, 96f);
 			mainMenu.VibrationStickerOn = Kit.Obj("VibrationStickerOn", mainMenu.vibrationToggle.transform);
 			mainMenu.VibrationStickerOff = Kit.Obj("VibrationStickerOff", mainMenu.vibrationToggle.transform);
 
-			UIButton highscore = Kit.Button("HighscoreButton", t, menuState, "TransitionToScore");
+			UIButton highscore = Kit.Button("HighscoreButton", t, menuState, "TransitionToScore").At(0f, 0f, 112f, 112f);
 			ChangesPanel(highscore, "ResultsPanel");
-			UIButton prize = Kit.Button("PrizeButton", t, menuState, "TransitionToPrize");
+			UIButton prize = Kit.Button("PrizeButton", t, menuState, "TransitionToPrize").At(0f, 0f, 112f, 112f);
 			ChangesPanel(prize, "ResultsPanel");
-			UIButton message = Kit.Button("MessageButton", t, menuState, "TransitionToMsg");
+			UIButton message = Kit.Button("MessageButton", t, menuState, "TransitionToMsg").At(0f, 0f, 112f, 112f);
 			ChangesPanel(message, "InfoPanel");
 			mainMenu.highscoreButton = highscore.gameObject;
 			mainMenu.prizeButton = prize.gameObject;
@@ -121,7 +122,8 @@ namespace Player
 			mainMenu.trophyReminder = reminder;
 
 			TermsOfUse terms = Kit.Add<TermsOfUse>("TermsOfUse", t);
-			Kit.Button("TermsOfUseButton", terms.transform, terms, "ShowTermsOfUse");
+			terms.transform.localPosition = new Vector3(-480f, -330f, 0f);
+			Kit.Button("TermsOfUseButton", terms.transform, terms, "ShowTermsOfUse").At(0f, 0f, 240f, 40f);
 
 			foreach (UIButton b in new[] { play, arrow, mainMenu.infoButton, mainMenu.soundToggle, mainMenu.vibrationToggle, highscore, prize, message })
 				b.soundOnClick = click;
@@ -134,9 +136,10 @@ namespace Player
 		private static PanelSlider Slider(string name, Transform panel)
 		{
 			PanelSlider slider = Kit.Add<PanelSlider>(name, panel);
-			ChangesPanel(Kit.Button("BackButton", slider.transform), "MainMenuPanel");
-			slider.nextButton = Kit.Button("NextButton", slider.transform, slider, "NextPanel").gameObject;
-			slider.previousButton = Kit.Button("PreviousButton", slider.transform, slider, "PreviousPanel").gameObject;
+			// MenuState places the BackButton at the bottom left.
+			ChangesPanel(Kit.Button("BackButton", slider.transform).At(0f, 0f, 160f, 80f), "MainMenuPanel");
+			slider.nextButton = Kit.Button("NextButton", slider.transform, slider, "NextPanel").At(580f, 0f, 96f, 96f).gameObject;
+			slider.previousButton = Kit.Button("PreviousButton", slider.transform, slider, "PreviousPanel").At(-580f, 0f, 96f, 96f).gameObject;
 			return slider;
 		}
 
@@ -165,7 +168,7 @@ namespace Player
 			for (int i = 1; i <= 6; i++)
 			{
 				Transform bar = Kit.Obj("LevelBar" + i, panel.transform, 0f, 200f - 80f * i).transform;
-				UIButton button = Kit.Button("Button", bar);
+				UIButton button = Kit.Button("Button", bar).At(0f, 0f, 800f, 70f);
 				Transform stars = Kit.Obj("StarBar", button.transform).transform;
 				for (int s = 1; s <= 3; s++)
 					Kit.Obj("Star" + s, stars);

@@ -21,6 +21,7 @@ namespace Player
 			main.gameObject.AddComponent<AudioListener>();
 			Camera gui = Kit.Camera("GUICamera", true);
 			gui.transform.localPosition = new Vector3(0f, 0f, -100f);
+			gui.depth = 1f;
 			Kit.Add<UIManager>("UIManager");
 
 			RaceGUI g = GameplayScene.RaceGui(gui, main, null);

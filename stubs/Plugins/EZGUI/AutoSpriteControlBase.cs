@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's AutoSpriteControlBase: the base of every control (UIButton, UIProgressBar,
 // UISlider, UITextField, UIListItemContainer). It holds what a tap does: the input delegates, the
-// click sound and the method to invoke on a script. SimulateTap() is the player's tap.
+// click sound and the method to invoke on a script. SimulateTap() is a tap, which UIManager delivers.
 using System;
 using System.Reflection;
 using UnityEngine;

@@ -1,7 +1,7 @@
 // Stand-in for EZ GUI's UIScrollList: a vertical list of UIListItemContainer items shown in a
 // viewable area centred on the list's object. Items are stacked top down, itemSpacing apart, each
 // centred horizontally; ScrollPosition (0 = top, 1 = bottom) moves the content when it is longer
-// than the viewable area.
+// than the viewable area, and so does a touch that drags inside the viewable area.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +13,8 @@ public class UIScrollList : MonoBehaviour
 	private List<UIListItemContainer> items = new List<UIListItemContainer>();
 	private float scrollPosition;
 	private float contentLength;
+	private bool dragging;
+	private Vector3 lastTouch;
 
 	public int Count
 	{
@@ -77,6 +79,37 @@ public class UIScrollList : MonoBehaviour
 		items.Clear();
 		scrollPosition = 0f;
 		contentLength = 0f;
+	}
+
+	// While mouse button 0 is held inside the viewable area, the content follows the pointer's moves.
+	void Update()
+	{
+		Camera cam = UIManager.CameraFor(gameObject.layer);
+		bool inside = cam != null && Input.GetMouseButton(0) && ScreenArea(cam).Contains(Input.mousePosition);
+		float range = contentLength - viewableArea.y;
+		if (inside && dragging && range > 0f)
+		{
+			float moved = LocalY(cam, Input.mousePosition) - LocalY(cam, lastTouch);
+			ScrollPosition += moved / range;
+		}
+		dragging = inside;
+		lastTouch = Input.mousePosition;
+	}
+
+	private float LocalY( Camera cam, Vector3 screenPoint )
+	{
+		return transform.InverseTransformPoint(cam.ScreenToWorldPoint(screenPoint)).y;
+	}
+
+	/// <summary>
+	/// The viewable area on the screen, seen through the camera.
+	/// </summary>
+	public Rect ScreenArea( Camera cam )
+	{
+		Rect area;
+		float distance;
+		UIManager.ScreenRect(transform, new Vector2(-viewableArea.x / 2f, viewableArea.y / 2f), new Vector2(viewableArea.x / 2f, -viewableArea.y / 2f), cam, out area, out distance);
+		return area;
 	}
 
 	// Nothing is drawn here, so there is no clipping against the camera to update.
