@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Pages through a row of menu panels: one panel shows at a time and slides in from the side it
-/// comes from. The next and previous buttons call NextPanel and PreviousPanel; the "BackButton"
-/// child is placed by MenuState. The levels slider gets its panels from the LevelsState below it.
+/// comes from, while the others wait off screen. The next and previous buttons call NextPanel and
+/// PreviousPanel; the "BackButton" child is placed by MenuState. The levels slider gets its panels
+/// from the LevelsState below it.
 /// </summary>
 public class PanelSlider : MonoBehaviour
 {
@@ -41,15 +42,18 @@ public class PanelSlider : MonoBehaviour
 		// A panel the menu has destroyed (the prize panel of a game without a prize) is left out.
 		panels.RemoveAll(p => p == null);
 		currentPanel = panel;
+		// Every page stays active (the help scene finds its list on a page by name); the pages not
+		// shown wait off screen, one slide distance per page away.
 		for( int i = 0; i < panels.Count; ++i )
 		{
-			panels[i].SetActive(i == currentPanel);
+			LeanTween.cancel(panels[i]);
+			Vector3 place = panels[i].transform.localPosition;
+			panels[i].transform.localPosition = new Vector3((i - currentPanel) * SLIDE_DISTANCE, place.y, place.z);
 		}
 
 		GameObject current = panels[currentPanel];
 		Vector3 position = current.transform.localPosition;
 		current.transform.localPosition = new Vector3(from, position.y, position.z);
-		LeanTween.cancel(current);
 		LeanTween.moveLocalX(current, 0f, SLIDE_TIME).setEase(LeanTweenType.easeOutCirc);
 		UpdateControls();
 	}

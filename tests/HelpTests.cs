@@ -14,14 +14,17 @@ namespace Tests
 			return Find(parent).GetComponentsInChildren<SpriteText>().ToList();
 		}
 
+		private static float Y(string name) => Find(name).transform.position.y;
+
 		[Fact]
-		public void HelpSceneJoinsTheMenuAndLaysItsEntriesOutBetweenTheHeaders()
+		public void HelpShowsOnItsPageBetweenAboutAndMessagesAndItsListScrollsByDragging()
 		{
 			Start("Menu");
-			Do("wait 0.1");
-			UIScrollList list = Get<UIScrollList>("HelpScrollable");
+			Do("wait 3", "tap ArrowToggle", "wait 1", "tap InfoButton", "wait 1", "tap NextButton", "wait 1");
+			UIScrollList list = Get<UIScrollList>("InfoSlider/HelpPage/HelpScrollable");
 			Assert.Equal(1, list.Count);
-			Assert.Same(Get<UIListItemContainer>("HelpScrollable/Help"), list.GetItem(0));
+			Assert.NotNull(Find("HelpScrollable/Help"));
+			Assert.Equal(new[] { -1280f, 0f, 1280f }, new[] { "AboutPage", "HelpPage", "MessagesPage" }.Select(page => Find(page).transform.position.x));
 			float[] y = new[] { "HelpText(Clone)", "ControlsHeader", "HelpText(Clone)", "Pick-upsHeader", "HelpText(Clone)", "LevelsHeader", "HelpText(Clone)", "HelpPicture" }
 				.Select((name, i) => Find("Help").transform.Cast<Transform>().Where(t => t.name == name).ElementAt(name == "HelpText(Clone)" ? i / 2 : 0).position.y).ToArray();
 			for (int i = 1; i < y.Length; i++)
@@ -29,6 +32,12 @@ namespace Tests
 			Assert.Equal(240f, y[0], 3);
 			Assert.Contains(Texts("Help"), t => t.Text.StartsWith("Coin: drive through one"));
 			Assert.DoesNotContain(Texts("Help"), t => t.Text.Contains("{Coins}"));
+
+			// The view ends 280 below the centre: a drag up brings the last header and the picture into it.
+			Assert.True(Y("LevelsHeader") < -280f);
+			Do("touch 640 100", "touch 640 590", "release 640 590");
+			Assert.InRange(Y("LevelsHeader"), -280f, 240f);
+			Assert.InRange(Y("HelpPicture") - 64f, -280f, 240f);
 		}
 
 		[Fact]

@@ -33,10 +33,11 @@ namespace Tests
 			Assert.Equal("Play\nnow!", Get<SpriteText>(Bar + "3/ScoreText/Text").Text);
 			Assert.Equal("Win more\nto play!", Get<SpriteText>(Bar + "4/LevelText/Text").Text);
 			Assert.Equal("", Get<SpriteText>(Bar + "4/ScoreText/Text").Text);
-			Assert.False(Find("LevelsState/2LevelPanel").activeSelf);
+			Assert.Equal(1280f, Find("LevelsState/2LevelPanel").transform.localPosition.x);
 			Assert.Null(Find("LevelsState/2LevelPanel/LevelBar3"));
 			Do("tap LevelsSlider/NextButton", "wait 0.5");
-			Assert.True(Find("LevelsState/2LevelPanel").activeSelf);
+			Assert.Equal(0f, Find("LevelsState/2LevelPanel").transform.localPosition.x);
+			Assert.Equal(-1280f, Find("LevelsState/1LevelPanel").transform.localPosition.x);
 			Assert.False(Find("LevelsSlider/NextButton").activeSelf);
 			Assert.True(Find("LevelsSlider/PreviousButton").activeSelf);
 		}

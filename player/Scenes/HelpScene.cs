@@ -4,18 +4,14 @@ using UnityEngine;
 namespace Player
 {
 	/// <summary>
-	/// The Help scene, which the menu's HelpCreator loads additively: the help scroll list and the help block, which
-	/// lays its entries out between their headers and attaches itself to the list. Also the HTML device that the
+	/// The Help scene, which the menu's HelpCreator loads additively: the help block, which lays its entries out
+	/// between their headers and attaches itself to the menu's help scroll list. Also the HTML device that the
 	/// about page and the HTML engine test share.
 	/// </summary>
 	public static class HelpScene
 	{
 		public static void Build()
 		{
-			UIScrollList list = Kit.Add<UIScrollList>("HelpScrollable");
-			list.transform.position = new Vector3(0f, -20f, 0f);
-			list.viewableArea = new Vector2(900f, 520f);
-
 			GameObject help = Kit.Obj("Help");
 			HelpLayout layout = help.AddComponent<HelpLayout>();
 			help.AddComponent<UIListItemContainer>();
