@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Prize panel: the prize named by "prize" in Game.txt, how many of its codes the server has given
-/// out, and the claim button, which runs the pop-ups' claim (registration first when not logged in).
+/// out; the claim button beside them runs the pop-ups' claim (registration first when not logged in).
 /// </summary>
 public class PrizeState : MonoBehaviour
 {
@@ -23,11 +23,6 @@ public class PrizeState : MonoBehaviour
 		nameText.Text = prize.GetString("name");
 		descriptionText.Text = prize.GetString("description");
 		StartCoroutine(Routine_RefreshUsage());
-	}
-
-	private void ClaimPrize()
-	{
-		PopupState.Instance.OnClaimPrize();
 	}
 
 	/// <summary>

@@ -13,7 +13,7 @@ namespace Player
 		{
 			Kit.Add<Communication>("Communication");
 			PopupState popup = Popups(menuState.transform);
-			PrizeState prize = Prize(resultsPages[3].transform);
+			PrizeState prize = Prize(resultsPages[3].transform, popup);
 			popup.prizeState = prize;
 			menuState.prizeState = prize;
 			Leaderboard(popup, prize);
@@ -91,7 +91,7 @@ namespace Player
 		}
 
 		/// <summary>The prize page: the prize's name, description and code usage, and the claim button.</summary>
-		private static PrizeState Prize(Transform page)
+		private static PrizeState Prize(Transform page, PopupState popup)
 		{
 			PrizeState prize = Kit.Add<PrizeState>("PrizeState", page);
 			prize.nameText = Kit.Text("PrizeName", page);
@@ -100,7 +100,7 @@ namespace Player
 			prize.descriptionText.transform.localPosition = new Vector3(-400f, 80f, 0f);
 			prize.usageText = Kit.Text("PrizeUsage", page);
 			prize.usageText.transform.localPosition = new Vector3(-400f, 10f, 0f);
-			Kit.Button("ClaimButton", page, prize, "ClaimPrize").At(0f, -150f, 240f, 80f);
+			Kit.Button("ClaimButton", page, popup, "OnClaimPrize").At(0f, -150f, 240f, 80f);
 			return prize;
 		}
 
