@@ -44,6 +44,42 @@ namespace Player
 			return sprite;
 		}
 
+		/// <summary>A control with its sprite's renderer (the scripts switch it), size and place, whose tap calls method on script.</summary>
+		public static T Sprite<T>(string name, Transform parent, float x, float y, float w = 64f, float h = 64f, MonoBehaviour script = null, string method = "", float z = 0f) where T : AutoSpriteControlBase
+		{
+			T control = Control<T>(name, parent, script, method);
+			control.gameObject.AddComponent<MeshRenderer>();
+			control.transform.localPosition = new Vector3(x, y, z);
+			control.SetSize(w, h);
+			return control;
+		}
+
+		public static UIButton Sprite(string name, Transform parent, float x, float y, float w = 64f, float h = 64f, MonoBehaviour script = null, string method = "", float z = 0f)
+		{
+			return Sprite<UIButton>(name, parent, x, y, w, h, script, method, z);
+		}
+
+		/// <summary>A centred text with its renderer, just in front of the sprites at its place.</summary>
+		public static SpriteText Label(string name, Transform parent, float x, float y, string text = "")
+		{
+			SpriteText label = Text(name, parent, text);
+			label.gameObject.AddComponent<MeshRenderer>();
+			label.transform.localPosition = new Vector3(x, y, -1f);
+			label.characterSize = 32f;
+			label.anchor = SpriteText.Anchor_Pos.Middle_Center;
+			return label;
+		}
+
+		/// <summary>An audio source with a silent clip of that length.</summary>
+		public static AudioSource Sound(string name, Transform parent, float seconds, bool loop = false)
+		{
+			AudioSource source = Add<AudioSource>(name, parent);
+			source.clip = AudioClip.Create(name, (int)(seconds * 22050), 1, 22050, false, false);
+			source.loop = loop;
+			source.playOnAwake = false;
+			return source;
+		}
+
 		public static SpriteText Text(string name, Transform parent, string text = "")
 		{
 			SpriteText t = Add<SpriteText>(name, parent);

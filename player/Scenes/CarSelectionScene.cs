@@ -54,7 +54,7 @@ namespace Player
 			Colors(s, gui);
 			Stats(s, gui);
 			Popup(s, gui);
-			Shop(gui);
+			Shop(gui, -40f);
 		}
 
 		/// <summary>A GUI button of that size whose tap calls method on the scene's CarSelectionState.</summary>
@@ -141,18 +141,21 @@ namespace Player
 			Button("CancelButton", s.confirmPopup.transform, 100f, -80f, 160f, 70f, "OnDeclined");
 		}
 
-		/// <summary>The coin shop: a panel (hidden by BuyCoins.Awake) with the balance, a button per coin pack and a close button.</summary>
-		private static BuyCoins Shop(Transform gui)
+		/// <summary>
+		/// The coin shop at depth z before the GUI camera: a panel (hidden by BuyCoins.Awake) with the balance, a button
+		/// per coin pack and a close button, which play the click sound.
+		/// </summary>
+		public static BuyCoins Shop(Transform gui, float z, AudioSource click = null)
 		{
 			BuyCoins shop = Kit.Add<BuyCoins>("BuyCoins", gui);
-			shop.transform.localPosition = new Vector3(0f, 0f, -40f);
+			shop.transform.localPosition = new Vector3(0f, 0f, z);
 			shop.panel = Kit.Quad("BuyCoinsPanel", shop.transform);
 			shop.coinsText = Kit.Text("CoinsText", shop.panel.transform);
 			shop.coinsText.transform.localPosition = new Vector3(0f, 250f, 0f);
-			Button("SmallPackButton", shop.panel.transform, -300f, 0f, 240f, 240f, "BuySmallPack", shop);
-			Button("MediumPackButton", shop.panel.transform, 0f, 0f, 240f, 240f, "BuyMediumPack", shop);
-			Button("BigPackButton", shop.panel.transform, 300f, 0f, 240f, 240f, "BuyBigPack", shop);
-			Button("CloseButton", shop.panel.transform, 540f, 300f, 80f, 80f, "Close", shop);
+			Button("SmallPackButton", shop.panel.transform, -300f, 0f, 240f, 240f, "BuySmallPack", shop).soundOnClick = click;
+			Button("MediumPackButton", shop.panel.transform, 0f, 0f, 240f, 240f, "BuyMediumPack", shop).soundOnClick = click;
+			Button("BigPackButton", shop.panel.transform, 300f, 0f, 240f, 240f, "BuyBigPack", shop).soundOnClick = click;
+			Button("CloseButton", shop.panel.transform, 540f, 300f, 80f, 80f, "Close", shop).soundOnClick = click;
 			return shop;
 		}
 	}

@@ -37,28 +37,28 @@ namespace Player
 
 			pause.pauseStuff = Kit.Obj("PauseStuff", p, -590f);
 			Transform stuff = pause.pauseStuff.transform;
-			Sprite("Background", stuff, -275f, 0f, 450f, 720f);
-			pause.levelText = Label("LevelText", stuff, -275f, 290f);
-			pause.playButton = Sprite("PlayButton", stuff, -275f, 200f, 300f, 70f, pause, "Delegate_Play");
-			Label("Caption", pause.playButton.transform, 0f, 0f, "Play");
-			pause.restartButton = Sprite("RestartButton", stuff, -275f, 110f, 300f, 70f, pause, "Delegate_Restart");
-			Label("Caption", pause.restartButton.transform, 0f, 0f, "Restart");
-			pause.helpButton = Sprite("HelpButton", stuff, -275f, -300f, 300f, 70f, pause, "Delegate_ShowHelp");
-			Label("Caption", pause.helpButton.transform, 0f, 0f, "Help");
-			pause.goToMenuButton = Sprite("GoToMenuButton", stuff, -275f, -70f, 300f, 70f, pause, "Delegate_GoToMenu");
-			Label("Caption", pause.goToMenuButton.transform, 0f, 0f, "Menu");
-			pause.vibrationButton = Sprite("VibrationButton", stuff, -335f, -150f, 70f, 70f, pause, "Delegate_ToggleVibration");
+			Kit.Sprite("Background", stuff, -275f, 0f, 450f, 720f);
+			pause.levelText = Kit.Label("LevelText", stuff, -275f, 290f);
+			pause.playButton = Kit.Sprite("PlayButton", stuff, -275f, 200f, 300f, 70f, pause, "Delegate_Play");
+			Kit.Label("Caption", pause.playButton.transform, 0f, 0f, "Play");
+			pause.restartButton = Kit.Sprite("RestartButton", stuff, -275f, 110f, 300f, 70f, pause, "Delegate_Restart");
+			Kit.Label("Caption", pause.restartButton.transform, 0f, 0f, "Restart");
+			pause.helpButton = Kit.Sprite("HelpButton", stuff, -275f, -300f, 300f, 70f, pause, "Delegate_ShowHelp");
+			Kit.Label("Caption", pause.helpButton.transform, 0f, 0f, "Help");
+			pause.goToMenuButton = Kit.Sprite("GoToMenuButton", stuff, -275f, -70f, 300f, 70f, pause, "Delegate_GoToMenu");
+			Kit.Label("Caption", pause.goToMenuButton.transform, 0f, 0f, "Menu");
+			pause.vibrationButton = Kit.Sprite("VibrationButton", stuff, -335f, -150f, 70f, 70f, pause, "Delegate_ToggleVibration");
 			// The on and off stickers lie just behind their button, which takes the touch.
-			pause.vibrationOnButton = Sprite("VibrationOn", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
-			pause.vibrationOffButton = Sprite("VibrationOff", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
-			pause.soundsButton = Sprite("SoundsButton", stuff, -215f, -150f, 70f, 70f, pause, "Delegate_ToggleSounds");
-			pause.soundsOnButton = Sprite("SoundsOn", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
-			pause.soundsOffButton = Sprite("SoundsOff", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.vibrationOnButton = Kit.Sprite("VibrationOn", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.vibrationOffButton = Kit.Sprite("VibrationOff", pause.vibrationButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.soundsButton = Kit.Sprite("SoundsButton", stuff, -215f, -150f, 70f, 70f, pause, "Delegate_ToggleSounds");
+			pause.soundsOnButton = Kit.Sprite("SoundsOn", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
+			pause.soundsOffButton = Kit.Sprite("SoundsOff", pause.soundsButton.transform, 0f, 0f, 64f, 64f, z: 0.1f);
 
 			// Parked past the right edge until Show slides it in.
 			pause.clientStuff = Kit.Obj("ClientStuff", p, 900f).transform;
-			pause.clientLogo = Sprite("ClientLogo", pause.clientStuff, 0f, 0f, 300f, 150f, pause, "OnTapOnLogo");
-			pause.clientText = Label("ClientText", pause.clientStuff, 0f, -100f);
+			pause.clientLogo = Kit.Sprite("ClientLogo", pause.clientStuff, 0f, 0f, 300f, 150f, pause, "OnTapOnLogo");
+			pause.clientText = Kit.Label("ClientText", pause.clientStuff, 0f, -100f);
 			return pause;
 		}
 
@@ -71,14 +71,14 @@ namespace Player
 			SaveMe saveMe = Kit.Add<SaveMe>("SaveMe", guiCamera.transform);
 			Transform s = saveMe.transform;
 			s.localPosition = new Vector3(0f, 0f, 4f);
-			Sprite("Background", s, 0f, 0f, 560f, 360f);
-			Label("Title", s, 0f, 130f, "Save me?");
-			saveMe.counterText = Label("CounterText", s, 0f, 50f, "5");
+			Kit.Sprite("Background", s, 0f, 0f, 560f, 360f);
+			Kit.Label("Title", s, 0f, 130f, "Save me?");
+			saveMe.counterText = Kit.Label("CounterText", s, 0f, 50f, "5");
 			saveMe.counterText.characterSize = 64f;
-			saveMe.saveMeButton = Sprite("SaveMeButton", s, 0f, -90f, 320f, 90f, saveMe, "OnSaveMe");
+			saveMe.saveMeButton = Kit.Sprite("SaveMeButton", s, 0f, -90f, 320f, 90f, saveMe, "OnSaveMe");
 			saveMe.saveMeButton.soundOnClick = Click();
-			Label("Caption", saveMe.saveMeButton.transform, 0f, 0f, "Save me for 200");
-			Sprite("CoinIcon", saveMe.saveMeButton.transform, 140f, 0f, 40f, 40f);
+			Kit.Label("Caption", saveMe.saveMeButton.transform, 0f, 0f, "Save me for 200");
+			Kit.Sprite("CoinIcon", saveMe.saveMeButton.transform, 140f, 0f, 40f, 40f);
 			return saveMe;
 		}
 
@@ -98,8 +98,8 @@ namespace Player
 			summary.greyObject = Backdrop("Grey", s, 1280f, 720f, 3f, new Color(0.2f, 0.2f, 0.2f, 0.6f));
 			summary.blackObject = Backdrop("Black", s, 900f, 620f, 2f, new Color(0f, 0f, 0f, 0.8f));
 			summary.objects = new[] { summary.greyObject, summary.blackObject };
-			summary.sprites = new[] { Sprite("Frame", s, 0f, 0f, 920f, 640f), Sprite("RankFrame", s, 0f, -130f, 520f, 36f) };
-			summary.endText = Label("EndText", s, 0f, 300f, "Race over").GetComponent<MeshRenderer>();
+			summary.sprites = new[] { Kit.Sprite("Frame", s, 0f, 0f, 920f, 640f), Kit.Sprite("RankFrame", s, 0f, -130f, 520f, 36f) };
+			summary.endText = Kit.Label("EndText", s, 0f, 300f, "Race over").GetComponent<MeshRenderer>();
 
 			summary.starAndLoseManTweaner = Kit.Obj("StarAndLoseMan", s).transform;
 			summary.starsContainer = Kit.Obj("Stars", summary.starAndLoseManTweaner, 0f, 720f).transform;
@@ -108,46 +108,46 @@ namespace Player
 			summary.showStarAudio = new AudioSource[3];
 			for (int i = 0; i < 3; i++)
 			{
-				summary.greyStars[i] = Sprite("GreyStar" + (i + 1), summary.starsContainer, -150f + 150f * i, 200f, 110f, 110f).transform;
-				summary.stars[i] = Sprite("Star" + (i + 1), summary.starsContainer, -150f + 150f * i, 200f, 110f, 110f).transform;
-				summary.showStarAudio[i] = Sound("ShowStar" + (i + 1), s, 0.5f);
+				summary.greyStars[i] = Kit.Sprite("GreyStar" + (i + 1), summary.starsContainer, -150f + 150f * i, 200f, 110f, 110f).transform;
+				summary.stars[i] = Kit.Sprite("Star" + (i + 1), summary.starsContainer, -150f + 150f * i, 200f, 110f, 110f).transform;
+				summary.showStarAudio[i] = Kit.Sound("ShowStar" + (i + 1), s, 0.5f);
 			}
 			summary.loseManContainer = Kit.Add<HeadAnimator>("LoseMan", summary.starAndLoseManTweaner);
 			summary.loseManContainer.transform.localPosition = new Vector3(0f, 200f, 0f);
-			Sprite("Body", summary.loseManContainer.transform, 0f, -40f, 80f, 100f);
-			summary.loseManContainer.head = Sprite("Head", summary.loseManContainer.transform, 0f, 40f, 70f, 70f).transform;
+			Kit.Sprite("Body", summary.loseManContainer.transform, 0f, -40f, 80f, 100f);
+			summary.loseManContainer.head = Kit.Sprite("Head", summary.loseManContainer.transform, 0f, 40f, 70f, 70f).transform;
 
-			summary.winWhiteSprite = Sprite("WinWhiteSprite", s, 0f, 100f, 420f, 80f);
-			summary.loseWhiteSprite = Sprite("LoseWhiteSprite", s, 0f, 100f, 420f, 80f);
-			summary.winSprite = Sprite("WinSprite", s, 0f, 100f, 400f, 64f);
-			summary.loseSprite = Sprite("LoseSprite", s, 0f, 100f, 400f, 64f);
-			summary.winSpriteCaption = Label("WinCaption", s, 0f, 100f, "You win!");
-			summary.loseSpriteCaption = Label("LoseCaption", s, 0f, 100f, "You lose");
-			summary.winText = Label("WinText", s, 0f, 30f);
-			summary.loseText = Label("LoseText", s, 0f, 30f);
-			summary.totalTimeAndGoodAnswers = Label("SummaryText", s, 0f, -50f).transform;
+			summary.winWhiteSprite = Kit.Sprite("WinWhiteSprite", s, 0f, 100f, 420f, 80f);
+			summary.loseWhiteSprite = Kit.Sprite("LoseWhiteSprite", s, 0f, 100f, 420f, 80f);
+			summary.winSprite = Kit.Sprite("WinSprite", s, 0f, 100f, 400f, 64f);
+			summary.loseSprite = Kit.Sprite("LoseSprite", s, 0f, 100f, 400f, 64f);
+			summary.winSpriteCaption = Kit.Label("WinCaption", s, 0f, 100f, "You win!");
+			summary.loseSpriteCaption = Kit.Label("LoseCaption", s, 0f, 100f, "You lose");
+			summary.winText = Kit.Label("WinText", s, 0f, 30f);
+			summary.loseText = Kit.Label("LoseText", s, 0f, 30f);
+			summary.totalTimeAndGoodAnswers = Kit.Label("SummaryText", s, 0f, -50f).transform;
 
 			summary.rankProgressBar = Kit.Control<UIProgressBar>("RankProgressBar", s);
 			summary.rankProgressBar.transform.localPosition = new Vector3(0f, -130f, 0f);
 			summary.rankProgressBar.SetSize(500f, 24f);
-			summary.rankLockedButton = Sprite("RankLocked", s, -290f, -130f);
-			summary.rankUnlockedButton = Sprite("RankUnlocked", s, -290f, -130f);
-			summary.trophyLockedButton = Sprite("TrophyLocked", s, 290f, -130f);
-			summary.trophyUnlockedButton = Sprite("TrophyUnlocked", s, 290f, -130f);
+			summary.rankLockedButton = Kit.Sprite("RankLocked", s, -290f, -130f);
+			summary.rankUnlockedButton = Kit.Sprite("RankUnlocked", s, -290f, -130f);
+			summary.trophyLockedButton = Kit.Sprite("TrophyLocked", s, 290f, -130f);
+			summary.trophyUnlockedButton = Kit.Sprite("TrophyUnlocked", s, 290f, -130f);
 
 			summary.buttonsContainer = Kit.Obj("Buttons", s, 0f, -720f).transform;
 			summary.goToMenuContainer = Kit.Obj("GoToMenuContainer", summary.buttonsContainer, -250f, -250f).transform;
 			summary.restartContainer = Kit.Obj("RestartContainer", summary.buttonsContainer, 0f, -250f).transform;
 			summary.nextContainer = Kit.Obj("NextContainer", summary.buttonsContainer, 250f, -250f).transform;
-			summary.restartButton = Sprite("RestartButton", summary.restartContainer, 0f, 0f, 200f, 80f, summary, "RestartLevel");
-			Label("Caption", summary.restartButton.transform, 0f, 0f, "Restart");
-			summary.goToMenuButton = Sprite("GoToMenuButton", summary.goToMenuContainer, 0f, 0f, 200f, 80f, summary, "SaveAndGoToMenu");
-			Label("Caption", summary.goToMenuButton.transform, 0f, 0f, "Menu");
-			summary.nextButton = Sprite("NextButton", summary.nextContainer, 0f, 0f, 200f, 80f, summary, "SaveAndGoToNextOne");
-			Label("Caption", summary.nextButton.transform, 0f, 0f, "Next");
+			summary.restartButton = Kit.Sprite("RestartButton", summary.restartContainer, 0f, 0f, 200f, 80f, summary, "RestartLevel");
+			Kit.Label("Caption", summary.restartButton.transform, 0f, 0f, "Restart");
+			summary.goToMenuButton = Kit.Sprite("GoToMenuButton", summary.goToMenuContainer, 0f, 0f, 200f, 80f, summary, "SaveAndGoToMenu");
+			Kit.Label("Caption", summary.goToMenuButton.transform, 0f, 0f, "Menu");
+			summary.nextButton = Kit.Sprite("NextButton", summary.nextContainer, 0f, 0f, 200f, 80f, summary, "SaveAndGoToNextOne");
+			Kit.Label("Caption", summary.nextButton.transform, 0f, 0f, "Next");
 
-			summary.winAudio = Sound("Win", s, 2f);
-			summary.loseAudio = Sound("Lose", s, 2f);
+			summary.winAudio = Kit.Sound("Win", s, 2f);
+			summary.loseAudio = Kit.Sound("Lose", s, 2f);
 			summary.starParticlePrefab = Kit.Prefab("StarParticles", o => o.AddComponent<ParticleEmitter>().emit = false).transform;
 			return summary;
 		}
@@ -159,26 +159,6 @@ namespace Player
 			return click != null ? click.GetComponent<AudioSource>() : null;
 		}
 
-		/// <summary>A control with its sprite's renderer (the scripts switch it), size and place.</summary>
-		private static UIButton Sprite(string name, Transform parent, float x, float y, float w = 64f, float h = 64f, MonoBehaviour script = null, string method = "", float z = 0f)
-		{
-			UIButton button = Kit.Button(name, parent, script, method);
-			button.gameObject.AddComponent<MeshRenderer>();
-			button.transform.localPosition = new Vector3(x, y, z);
-			button.SetSize(w, h);
-			return button;
-		}
-
-		private static SpriteText Label(string name, Transform parent, float x, float y, string text = "")
-		{
-			SpriteText label = Kit.Text(name, parent, text);
-			label.gameObject.AddComponent<MeshRenderer>();
-			label.transform.localPosition = new Vector3(x, y, -1f);
-			label.characterSize = 32f;
-			label.anchor = SpriteText.Anchor_Pos.Middle_Center;
-			return label;
-		}
-
 		private static MeshRenderer Backdrop(string name, Transform parent, float w, float h, float z, Color color)
 		{
 			MeshRenderer backdrop = Kit.Quad(name, parent).GetComponent<MeshRenderer>();
@@ -186,15 +166,6 @@ namespace Player
 			backdrop.transform.localScale = new Vector3(w, h, 1f);
 			backdrop.material.color = color;
 			return backdrop;
-		}
-
-		/// <summary>An audio source with a silent clip of that length.</summary>
-		private static AudioSource Sound(string name, Transform parent, float seconds)
-		{
-			AudioSource source = Kit.Add<AudioSource>(name, parent);
-			source.clip = AudioClip.Create(name, (int)(seconds * 22050), 1, 22050, false, false);
-			source.playOnAwake = false;
-			return source;
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Player
 				GameStateBase.Init();
 			Layers();
 			UIManager uiManager = Kit.Add<UIManager>("UIManager");
-			click = Sound("ButtonClick", null, 0.2f);
+			click = Kit.Sound("ButtonClick", null, 0.2f);
 
 			GameObject car = Kit.Obj("Car");
 			CarController carController = car.AddComponent<CarController>();
@@ -185,33 +185,23 @@ namespace Player
 			return emitter;
 		}
 
-		/// <summary>An audio source with a silent clip of that length.</summary>
-		public static AudioSource Sound(string name, Transform parent, float seconds, bool loop = false)
-		{
-			AudioSource source = Kit.Add<AudioSource>(name, parent);
-			source.clip = AudioClip.Create(name, (int)(seconds * 22050), 1, 22050, false, false);
-			source.loop = loop;
-			source.playOnAwake = false;
-			return source;
-		}
-
 		private static void Sounds(Transform t)
 		{
-			game.audioMusicBackground = Sound("MusicBackground", t, 60f, true);
-			game.audioPowerUpCollected = Sound("PowerUpCollected", t, 0.5f);
-			game.audioPowerDownCollected = Sound("PowerDownCollected", t, 0.5f);
-			game.audioCoinCollected = Sound("CoinCollected", t, 0.3f);
-			game.audioShieldCollected = Sound("ShieldCollected", t, 0.5f);
-			game.audioCollision = Sound("Collision", t, 0.8f);
-			game.audioCollisionInvulnerability = Sound("CollisionInvulnerability", t, 0.8f);
-			game.audioWreckage = Sound("Wreckage", t, 2f);
-			game.audioNitroActivation = Sound("NitroActivation", t, 1f);
-			game.audioSlowDown = Sound("SlowDown", t, 1f);
-			game.audioEngineConstantSpeed = Sound("EngineConstantSpeed", t, 2f, true);
+			game.audioMusicBackground = Kit.Sound("MusicBackground", t, 60f, true);
+			game.audioPowerUpCollected = Kit.Sound("PowerUpCollected", t, 0.5f);
+			game.audioPowerDownCollected = Kit.Sound("PowerDownCollected", t, 0.5f);
+			game.audioCoinCollected = Kit.Sound("CoinCollected", t, 0.3f);
+			game.audioShieldCollected = Kit.Sound("ShieldCollected", t, 0.5f);
+			game.audioCollision = Kit.Sound("Collision", t, 0.8f);
+			game.audioCollisionInvulnerability = Kit.Sound("CollisionInvulnerability", t, 0.8f);
+			game.audioWreckage = Kit.Sound("Wreckage", t, 2f);
+			game.audioNitroActivation = Kit.Sound("NitroActivation", t, 1f);
+			game.audioSlowDown = Kit.Sound("SlowDown", t, 1f);
+			game.audioEngineConstantSpeed = Kit.Sound("EngineConstantSpeed", t, 2f, true);
 			game.audioEngineConstantSpeed.volume = 0.8f;
-			game.audioGateHit = Sound("GateHit", t, 0.5f);
-			game.audioTimeOut = Sound("TimeOut", t, 1.5f);
-			game.audioWin = Sound("Win", t, 2f);
+			game.audioGateHit = Kit.Sound("GateHit", t, 0.5f);
+			game.audioTimeOut = Kit.Sound("TimeOut", t, 1.5f);
+			game.audioWin = Kit.Sound("Win", t, 2f);
 		}
 	}
 }
