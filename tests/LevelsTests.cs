@@ -108,7 +108,7 @@ namespace Tests
 			GameStateBase.currentLevel = -1;
 			Start("Menu");
 			Do("wait 1");
-			Assert.Null(((UIPanelManager)Object.FindObjectOfType(typeof(UIPanelManager))).CurrentPanel);
+			Assert.True(Find("MainMenuPanel").activeSelf && Find("LevelsPanel").activeSelf);
 		}
 
 		[Fact]

@@ -8,8 +8,6 @@ namespace Tests
 	/// <summary>The main menu's jobs, through the player's Menu scene.</summary>
 	public class MenuTests : SceneTest
 	{
-		private static GameObject CurrentPanel => Object.FindObjectOfType(typeof(UIPanelManager)) is UIPanelManager m ? m.CurrentPanel : null;
-
 		[Fact]
 		public void StartStylesTheMenuAndBringsInTheMainMenuAfterTwoSeconds()
 		{
@@ -18,9 +16,9 @@ namespace Tests
 			Assert.True(Get<MenuState>("MenuState").backgroundMusic.isPlaying);
 			Assert.Equal(8, GameStateBase.levels.Count);
 			Do("wait 1.5");
-			Assert.Null(CurrentPanel);
+			Assert.True(Find("LevelsPanel").activeSelf);
 			Do("wait 1");
-			Assert.Equal("MainMenuPanel", CurrentPanel.name);
+			Assert.True(Find("MainMenuPanel").activeSelf);
 			Assert.False(Find("LevelsPanel").activeSelf);
 			Assert.Equal(new Vector3(520f, -240f, 0f), Find("ArrowToggle").transform.localPosition);
 			Assert.Equal(-128f, Find("HighscoreButton").transform.localPosition.x);

@@ -92,7 +92,7 @@ namespace Tests
 
 		private static string Text(string name) => Get<SpriteText>(name).Text;
 
-		private static LeaderboardBar Bar(int index) => Get<UIScrollList>("LeaderboardList").GetItem(index).GetComponent<LeaderboardBar>();
+		private static LeaderboardBar Bar(int index) => Find("LeaderboardList").transform.GetChild(index).GetComponent<LeaderboardBar>();
 
 		private static string Screen() => string.Join("\n", GUI.FrameText);
 
@@ -213,9 +213,9 @@ namespace Tests
 			Assert.False(Active("Popups"));
 			UIScrollList list = Get<UIScrollList>("MessagesList");
 			Assert.Equal(3, list.Count);
-			MessageBar newest = list.GetItem(0).GetComponent<MessageBar>();
+			MessageBar newest = list.transform.GetChild(0).GetComponent<MessageBar>();
 			Assert.Equal("2014-07-01 09:15", newest.msgDateText.Text);
-			Assert.Equal("2014-06-02 10:00", list.GetItem(2).GetComponent<MessageBar>().msgDateText.Text);
+			Assert.Equal("2014-06-02 10:00", list.transform.GetChild(2).GetComponent<MessageBar>().msgDateText.Text);
 			Assert.True(newest.msgClosedSprite.gameObject.activeSelf);
 			Assert.Equal("3", Text("CounterText"));
 			Do("tap MsgWhiteSticker");
@@ -225,7 +225,7 @@ namespace Tests
 			Assert.True(Find("MessagesCounter").transform.localScale.x > 1.05f);
 			Restart("Menu");
 			Do("wait 3", "tap MessageButton", "wait 1.1");
-			Assert.True(Get<UIScrollList>("MessagesList").GetItem(0).GetComponent<MessageBar>().msgOpenedSprite.gameObject.activeSelf);
+			Assert.True(Find("MessagesList").transform.GetChild(0).GetComponent<MessageBar>().msgOpenedSprite.gameObject.activeSelf);
 		}
 
 		[Fact]

@@ -14,7 +14,6 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	[SerializeField]
 	private bool m_controlIsEnabled = true;
 	private EZInputDelegate inputDelegate;
-	private EZValueChangedDelegate changeDelegate;
 
 	public bool controlIsEnabled
 	{
@@ -25,19 +24,6 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	public void AddInputDelegate( EZInputDelegate del )
 	{
 		inputDelegate += del;
-	}
-
-	public void AddValueChangedDelegate( EZValueChangedDelegate del )
-	{
-		changeDelegate += del;
-	}
-
-	protected void ValueChanged()
-	{
-		if (changeDelegate != null)
-		{
-			changeDelegate(this);
-		}
 	}
 
 	// Whether the control takes input now: its object is active, it is enabled and the

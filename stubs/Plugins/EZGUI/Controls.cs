@@ -26,7 +26,7 @@ public class UIProgressBar : AutoSpriteControlBase
 }
 
 /// <summary>
-/// A slider whose Value is kept in [0, 1]; a change fires the value-changed delegates.
+/// A slider whose Value is kept in [0, 1].
 /// </summary>
 public class UISlider : AutoSpriteControlBase
 {
@@ -36,15 +36,7 @@ public class UISlider : AutoSpriteControlBase
 	public float Value
 	{
 		get { return m_value; }
-		set
-		{
-			float v = Mathf.Clamp01(value);
-			if (v != m_value)
-			{
-				m_value = v;
-				ValueChanged();
-			}
-		}
+		set { m_value = Mathf.Clamp01(value); }
 	}
 }
 
@@ -63,8 +55,8 @@ public class UITextField : AutoSpriteControlBase
 	}
 
 	/// <summary>
-	/// Text typed into the field: replaces its text and fires the value-changed delegates.
-	/// Returns false, doing nothing, when the field does not take input.
+	/// Text typed into the field replaces its text. Returns false, doing nothing, when the field
+	/// does not take input.
 	/// </summary>
 	public bool SimulateTyping( string typed )
 	{
@@ -73,7 +65,6 @@ public class UITextField : AutoSpriteControlBase
 			return false;
 		}
 		text = typed;
-		ValueChanged();
 		return true;
 	}
 }

@@ -4,13 +4,6 @@ using UnityEngine;
 
 public class UIPanelManager : MonoBehaviour
 {
-	private GameObject currentPanel;
-
-	public GameObject CurrentPanel
-	{
-		get { return currentPanel; }
-	}
-
 	public void BringIn( string panelName )
 	{
 		BringInImmediate(panelName);
@@ -32,6 +25,5 @@ public class UIPanelManager : MonoBehaviour
 			}
 		}
 		panel.gameObject.SetActive(true);
-		currentPanel = panel.gameObject;
 	}
 }

@@ -21,11 +21,6 @@ public class UIScrollList : MonoBehaviour
 		get { return items.Count; }
 	}
 
-	public UIListItemContainer GetItem( int index )
-	{
-		return items[index];
-	}
-
 	public float ScrollPosition
 	{
 		get { return scrollPosition; }
@@ -34,12 +29,6 @@ public class UIScrollList : MonoBehaviour
 			scrollPosition = Mathf.Clamp01(value);
 			RepositionItems();
 		}
-	}
-
-	// Length of the stacked items, spacing included.
-	public float ContentLength
-	{
-		get { return contentLength; }
 	}
 
 	public void AddItem( UIListItemContainer item )
