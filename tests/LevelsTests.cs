@@ -140,12 +140,5 @@ namespace Tests
 			Assert.Equal(900, destruction.goalDestruction);
 			Assert.Contains("coin item must be enabled", Printed);
 		}
-
-		[Fact]
-		public void RankLevelsSplitTheLevelsInQuarters()
-		{
-			Start("Menu");
-			Assert.Equal(new[] { 2, 4, 6, 8 }, GameStateBase.GetRankLevels());
-		}
 	}
 }

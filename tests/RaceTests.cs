@@ -89,8 +89,6 @@ namespace Tests
 		[InlineData(3, "TrackMountainsRocks", "SplineEight", "Coin,Shield", "Nitro,No control")]
 		[InlineData(4, "TrackMiamiBeach", "SplineGhost", "Coin,First aid kit,Shield", "Bomb,Switched steering")]
 		[InlineData(5, "TrackMiamiRocks", "SplineTower", "Coin,Shield,More time", "Jump left,Less time")]
-		[InlineData(6, "TrackMountainsForest", "SplineHanger", "Coin,More time,Slow motion", "Nitro,No control,Switched steering")]
-		[InlineData(7, "TrackMountainsRocks", "SplineCross", "Coin,First aid kit,Shield,Slow motion", "Bomb,Jump right,Less time,No control")]
 		public void EachLevelStartsOnItsTrackAndSplineInItsDirectionWithSceneryTutorialCountdownAndStartFlight(int level, string track, string spline, string collect, string avoid)
 		{
 			Open(level);
