@@ -27,11 +27,6 @@ public class GameStoreAssets : IStoreAssets
 
 	private static readonly string[] UPGRADES = { "fuel", "armor", "coin_bonus" };
 
-	public int GetVersion()
-	{
-		return 1;
-	}
-
 	public VirtualCurrency[] GetCurrencies()
 	{
 		return new VirtualCurrency[] { new VirtualCurrency("Coins", "Coins to spend on cars and upgrades", COINS_ID) };

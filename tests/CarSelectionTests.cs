@@ -1,4 +1,3 @@
-using System;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -210,25 +209,17 @@ namespace Tests
 		public void AMoneyPurchaseGivesCoinsOnlyWhenTheBillingPays()
 		{
 			StartWith(0);
-			string cancelled = null, bought = null;
-			Action<string> onCancel = id => cancelled = id, onBuy = id => bought = id;
-			StoreEvents.OnMarketPurchaseCancelled += onCancel;
-			StoreEvents.OnMarketPurchase += onBuy;
 			try
 			{
 				StoreInventory.BuyItem("coins_500");
-				Assert.Equal("coins_500", cancelled);
 				Assert.Equal(0, Balance(Coins));
 				StoreBilling.Pays = true;
 				StoreInventory.BuyItem("coins_5000");
-				Assert.Equal("coins_5000", bought);
 				Assert.Equal(5000, Balance(Coins));
 			}
 			finally
 			{
 				StoreBilling.Pays = false;
-				StoreEvents.OnMarketPurchaseCancelled -= onCancel;
-				StoreEvents.OnMarketPurchase -= onBuy;
 			}
 		}
 	}

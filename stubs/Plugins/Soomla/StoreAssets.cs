@@ -4,29 +4,28 @@ namespace Soomla.Store
 {
 	public interface IStoreAssets
 	{
-		int GetVersion();
 		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
 		VirtualCurrencyPack[] GetCurrencyPacks();
 	}
 
+	/// <summary>
+	/// The public constructors take an item's name and description as Soomla's do; nothing reads
+	/// them, so only the id is kept.
+	/// </summary>
 	public abstract class VirtualItem
 	{
-		public string Name;
-		public string Description;
 		public string ItemId;
 
-		protected VirtualItem(string name, string description, string itemId)
+		protected VirtualItem(string itemId)
 		{
-			Name = name;
-			Description = description;
 			ItemId = itemId;
 		}
 	}
 
 	public class VirtualCurrency : VirtualItem
 	{
-		public VirtualCurrency(string name, string description, string itemId) : base(name, description, itemId)
+		public VirtualCurrency(string name, string description, string itemId) : base(itemId)
 		{
 		}
 	}
@@ -69,7 +68,7 @@ namespace Soomla.Store
 	{
 		public PurchaseType PurchaseType;
 
-		protected PurchasableVirtualItem(string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId)
+		protected PurchasableVirtualItem(string itemId, PurchaseType purchaseType) : base(itemId)
 		{
 			PurchaseType = purchaseType;
 		}
@@ -77,7 +76,7 @@ namespace Soomla.Store
 
 	public abstract class VirtualGood : PurchasableVirtualItem
 	{
-		protected VirtualGood(string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType)
+		protected VirtualGood(string itemId, PurchaseType purchaseType) : base(itemId, purchaseType)
 		{
 		}
 	}
@@ -87,7 +86,7 @@ namespace Soomla.Store
 	/// </summary>
 	public class LifetimeVG : VirtualGood
 	{
-		public LifetimeVG(string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType)
+		public LifetimeVG(string name, string description, string itemId, PurchaseType purchaseType) : base(itemId, purchaseType)
 		{
 		}
 	}
@@ -97,7 +96,7 @@ namespace Soomla.Store
 	/// </summary>
 	public class SingleUseVG : VirtualGood
 	{
-		public SingleUseVG(string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType)
+		public SingleUseVG(string name, string description, string itemId, PurchaseType purchaseType) : base(itemId, purchaseType)
 		{
 		}
 	}
@@ -110,7 +109,7 @@ namespace Soomla.Store
 		public int CurrencyAmount;
 		public string CurrencyItemId;
 
-		public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType)
+		public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType) : base(itemId, purchaseType)
 		{
 			CurrencyAmount = currencyAmount;
 			CurrencyItemId = currencyItemId;

@@ -38,7 +38,7 @@ namespace Soomla.Store
 
 		/// <summary>
 		/// Throws InsufficientFundsException when a virtual price cannot be paid. A market purchase
-		/// raises StoreEvents.OnMarketPurchase when paid, else OnMarketPurchaseCancelled.
+		/// delivers only when StoreBilling says it was paid.
 		/// A lifetime good already owned is not bought again.
 		/// </summary>
 		public static void BuyItem(string itemId)
@@ -59,14 +59,7 @@ namespace Soomla.Store
 
 			PurchaseWithMarket marketPrice = (PurchaseWithMarket)item.PurchaseType;
 			if (StoreBilling.Purchase(marketPrice.ProductId, marketPrice.Price))
-			{
 				Deliver(item);
-				StoreEvents.OnMarketPurchase(itemId);
-			}
-			else
-			{
-				StoreEvents.OnMarketPurchaseCancelled(itemId);
-			}
 		}
 
 		private static void Deliver(PurchasableVirtualItem item)
