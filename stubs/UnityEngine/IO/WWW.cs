@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
 		static readonly List<Task> running = new List<Task>();
@@ -18,39 +18,23 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] data = new byte[0];
 		string failure;
-		Dictionary<string, string> headersReceived = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
-		public WWW(string url) : this(url, (byte[])null, null)
-		{
-		}
 
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url, postData, null)
 		{
 		}
 
 		/// <summary>A POST when postData is given, else a GET.</summary>
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
-			task = Task.Run(() => Send(postData, headers));
+			task = Task.Run(() => Send(url, postData, headers));
 			lock (running)
 				running.Add(task);
 		}
 
-		public string url { get; private set; }
-
+		/// <summary>Also read by name by the coroutine scheduler, which resumes a coroutine that yielded this WWW.</summary>
 		public bool isDone
 		{
 			get { return done; }
-		}
-
-		public float progress
-		{
-			get { return done ? 1f : 0f; }
 		}
 
 		/// <summary>Null on success, else the failure's message or the HTTP status line.</summary>
@@ -59,33 +43,9 @@ namespace UnityEngine
 			get { return done ? failure : null; }
 		}
 
-		public byte[] bytes
-		{
-			get { return done ? data : new byte[0]; }
-		}
-
 		public string text
 		{
 			get { return done ? Encoding.UTF8.GetString(data) : ""; }
-		}
-
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return headersReceived; }
-		}
-
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D tex = new Texture2D(2, 2);
-				tex.LoadImage(bytes);
-				return tex;
-			}
-		}
-
-		public void Dispose()
-		{
 		}
 
 		/// <summary>Form encoding as Unity does it: spaces become '+', other reserved bytes %XX.</summary>
@@ -109,7 +69,7 @@ namespace UnityEngine
 			return all;
 		}
 
-		async Task Send(byte[] postData, Dictionary<string, string> headers)
+		async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			try
 			{
@@ -127,10 +87,6 @@ namespace UnityEngine
 				using (HttpResponseMessage response = await client.SendAsync(request))
 				{
 					data = await response.Content.ReadAsByteArrayAsync();
-					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
-						headersReceived[header.Key] = string.Join(", ", header.Value);
-					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
-						headersReceived[header.Key] = string.Join(", ", header.Value);
 					if (!response.IsSuccessStatusCode)
 						failure = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
