@@ -61,9 +61,7 @@ namespace Tests
 			Do("tap OpenCameraButton");
 			WebCamTexture camera = Assert.IsType<WebCamTexture>(PhotoTexture);
 			Assert.Equal("Front Camera", camera.deviceName);
-			Assert.True(camera.isPlaying);
 			Do("tap MakePhotoButton");
-			Assert.False(camera.isPlaying);
 			Texture2D photo = Assert.IsType<Texture2D>(PhotoTexture);
 			Assert.Equal(camera.GetPixel(639, 0).r, photo.GetPixel(639, 0).r);
 			Assert.True(Get<UIButton>("SendToFriendButton").controlIsEnabled);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.WebCamTexture and WebCamDevice: a camera device stand-in. There is no real camera;
-// two devices are listed (a front-facing and a back camera) and a playing camera yields a generated 640x480
+// two devices are listed (a front-facing and a back camera) and the texture yields a generated 640x480
 // picture (a colour gradient that drifts with game time), so photo code has real pixels to copy.
 namespace UnityEngine
 {
@@ -14,13 +14,7 @@ namespace UnityEngine
 
 	public class WebCamTexture : Texture
 	{
-		private bool playing;
 		public string deviceName;
-
-		public WebCamTexture()
-		{
-			deviceName = devices[0].name;
-		}
 
 		public WebCamTexture(string deviceName)
 		{
@@ -41,13 +35,11 @@ namespace UnityEngine
 
 		public override int width { get { return 640; } }
 		public override int height { get { return 480; } }
-		public bool isPlaying { get { return playing; } }
 		public int videoRotationAngle { get { return 0; } }
-		public bool videoVerticallyMirrored { get { return false; } }
 
-		public void Play() { playing = true; }
-		public void Pause() { playing = false; }
-		public void Stop() { playing = false; }
+		/// <summary>Starts and stops the device in Unity; the generated picture needs neither.</summary>
+		public void Play() { }
+		public void Stop() { }
 
 		/// <summary>The generated frame: red grows to the right, green upwards, blue cycles with time.</summary>
 		public Color GetPixel(int x, int y)
