@@ -7,12 +7,8 @@ namespace UnityEngine
 	{
 		private int sampleCount;
 		private int sampleRate = 44100;
-		private int channelCount = 1;
 
 		public float length { get { return sampleCount / (float)sampleRate; } }
-		public int samples { get { return sampleCount; } }
-		public int frequency { get { return sampleRate; } }
-		public int channels { get { return channelCount; } }
 
 		/// <summary>A silent clip of lengthSamples samples at frequency Hz (the player makes placeholders with it).</summary>
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
@@ -20,7 +16,6 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.sampleCount = lengthSamples;
-			clip.channelCount = channels;
 			clip.sampleRate = frequency;
 			return clip;
 		}
@@ -31,7 +26,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		private float currentPitch = 1f;
 		private bool playing;
@@ -53,25 +47,6 @@ namespace UnityEngine
 		}
 
 		private float RawTime { get { return playing ? startPosition + (Clock - startClock) * currentPitch : startPosition; } }
-
-		/// <summary>Playback position in seconds.</summary>
-		public float time
-		{
-			get
-			{
-				float t = Mathf.Max(0f, RawTime);
-				if (clip == null || clip.length <= 0f)
-				{
-					return 0f;
-				}
-				return loop ? Mathf.Repeat(t, clip.length) : Mathf.Min(t, clip.length);
-			}
-			set
-			{
-				startPosition = value;
-				startClock = Clock;
-			}
-		}
 
 		/// <summary>True from Play until the clip has played through (always, while looping).</summary>
 		public bool isPlaying
@@ -114,21 +89,11 @@ namespace UnityEngine
 			playing = false;
 			paused = true;
 		}
-
-		/// <summary>Plays the clip over whatever this source plays; it does not change isPlaying or time.</summary>
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
 	}
 
 	public class AudioListener : Behaviour
 	{
 		/// <summary>Master volume of all sound, 0..1.</summary>
 		public static float volume = 1f;
-		public static bool pause;
 	}
 }
