@@ -88,70 +88,14 @@ namespace UnityEngine
 		public Material material;
 	}
 
+	/// <summary>Only the local box of a mesh: nothing here reads or draws its geometry.</summary>
 	public class Mesh : Object
 	{
-		public Vector3[] vertices = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
-		public Color[] colors = new Color[0];
-		public int[] triangles = new int[0];
 		public Bounds bounds;
-
-		/// <summary>The filter that made this mesh as its own copy (see MeshFilter.mesh).</summary>
-		internal MeshFilter owner;
-
-		public int vertexCount { get { return vertices.Length; } }
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			uv = new Vector2[0];
-			colors = new Color[0];
-			triangles = new int[0];
-		}
-
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0)
-			{
-				bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices)
-			{
-				b.Encapsulate(v);
-			}
-			bounds = b;
-		}
 	}
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-
-		/// <summary>This filter's own copy of the shared mesh, made on first access (an empty mesh if none).</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh == null || sharedMesh.owner != this)
-				{
-					Mesh copy = new Mesh();
-					if (sharedMesh != null)
-					{
-						copy.name = sharedMesh.name + " Instance";
-						copy.vertices = (Vector3[])sharedMesh.vertices.Clone();
-						copy.uv = (Vector2[])sharedMesh.uv.Clone();
-						copy.colors = (Color[])sharedMesh.colors.Clone();
-						copy.triangles = (int[])sharedMesh.triangles.Clone();
-						copy.bounds = sharedMesh.bounds;
-					}
-					copy.owner = this;
-					sharedMesh = copy;
-				}
-				return sharedMesh;
-			}
-			set { sharedMesh = value; }
-		}
 	}
 }
