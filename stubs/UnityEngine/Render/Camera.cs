@@ -21,9 +21,7 @@ namespace UnityEngine
 		public float depth;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public RenderTexture targetTexture;
-		private float fixedAspect;
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera", or null.</summary>
 		public static Camera main
@@ -45,14 +43,11 @@ namespace UnityEngine
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
-		/// <summary>Width over height of the target; a set value holds until ResetAspect.</summary>
+		/// <summary>Width over height of the target.</summary>
 		public float aspect
 		{
-			get { return fixedAspect > 0f ? fixedAspect : pixelWidth / (float)pixelHeight; }
-			set { fixedAspect = value; }
+			get { return pixelWidth / (float)pixelHeight; }
 		}
-
-		public void ResetAspect() { fixedAspect = 0f; }
 
 		/// <summary>Camera space looks down -z (OpenGL style), as Unity's.</summary>
 		public Matrix4x4 worldToCameraMatrix

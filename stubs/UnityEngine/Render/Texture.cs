@@ -24,18 +24,9 @@ namespace UnityEngine
 		Clamp = 1
 	}
 
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
 	public class Texture : Object
 	{
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public int anisoLevel = 1;
 
 		public virtual int width { get { return 0; } set { } }
 		public virtual int height { get { return 0; } set { } }
@@ -106,11 +97,6 @@ namespace UnityEngine
 			return (Color[])pixels.Clone();
 		}
 
-		public Color[] GetPixels(int miplevel)
-		{
-			return GetPixels();
-		}
-
 		public void SetPixels(Color[] colors)
 		{
 			SetPixels(colors, 0);
@@ -124,19 +110,6 @@ namespace UnityEngine
 		/// <summary>Uploads to the GPU in Unity; the pixels here are always current, so nothing to do.</summary>
 		public void Apply()
 		{
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
-		/// <summary>Changes the size; the pixel contents become undefined (cleared here), as in Unity.</summary>
-		public bool Resize(int width, int height)
-		{
-			w = width;
-			h = height;
-			pixels = new Color[w * h];
-			return true;
 		}
 
 		/// <summary>Replaces size and contents with a decoded PNG or JPG; false (and unchanged) for bad data.</summary>
