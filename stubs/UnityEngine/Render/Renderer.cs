@@ -21,7 +21,6 @@ namespace UnityEngine
 				}
 				return (Material[])mats.Clone();
 			}
-			set { mats = value == null ? null : (Material[])value.Clone(); }
 		}
 
 		public Material sharedMaterial
@@ -54,7 +53,6 @@ namespace UnityEngine
 				mats = m;
 				return (Material[])m.Clone();
 			}
-			set { sharedMaterials = value; }
 		}
 
 		public Material material

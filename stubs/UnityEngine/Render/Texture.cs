@@ -28,8 +28,8 @@ namespace UnityEngine
 	{
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 
-		public virtual int width { get { return 0; } set { } }
-		public virtual int height { get { return 0; } set { } }
+		public virtual int width { get { return 0; } }
+		public virtual int height { get { return 0; } }
 	}
 
 	public class Texture2D : Texture
@@ -184,8 +184,8 @@ namespace UnityEngine
 			this.depth = depth;
 		}
 
-		public override int width { get { return w; } set { w = value; } }
-		public override int height { get { return h; } set { h = value; } }
+		public override int width { get { return w; } }
+		public override int height { get { return h; } }
 
 		/// <summary>Allocates the target on the GPU in Unity; nothing to allocate here.</summary>
 		public bool Create()
