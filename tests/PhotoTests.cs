@@ -119,10 +119,11 @@ namespace Tests
 		public void TheTrophyImageHoldsTheCentreCroppedPhotoWithThePlateBlendedOver()
 		{
 			// A 640x480 photo is cropped to 640x387 from row 46: rows outside that are red, the rest blue.
+			Color red = new Color(1f, 0f, 0f), blue = new Color(0f, 0f, 1f);
 			Texture2D photo = new Texture2D(640, 480);
 			for (int y = 0; y < 480; y++)
 				for (int x = 0; x < 640; x++)
-					photo.SetPixel(x, y, y < 46 || y >= 433 ? Color.red : Color.blue);
+					photo.SetPixel(x, y, y < 46 || y >= 433 ? red : blue);
 			File.WriteAllBytes(PhotoFile, photo.EncodeToPNG());
 			OpenTrophy(8);
 			// The plate: half-transparent white on its left half, clear on its right.
@@ -137,8 +138,8 @@ namespace Tests
 			{
 				AssertColor(new Color(0.5f, 0.5f, 1f, 1f), image.GetPixel(278, y));
 				AssertColor(new Color(0.5f, 0.5f, 1f, 1f), image.GetPixel(409, y));
-				AssertColor(Color.blue, image.GetPixel(410, y));
-				AssertColor(Color.blue, image.GetPixel(541, y));
+				AssertColor(blue, image.GetPixel(410, y));
+				AssertColor(blue, image.GetPixel(541, y));
 			}
 			// Outside the slot the blank cup art stays.
 			AssertColor(new Color(0f, 0f, 0f, 0f), image.GetPixel(277, 400));

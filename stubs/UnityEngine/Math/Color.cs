@@ -20,43 +20,9 @@ namespace UnityEngine
 		{
 		}
 
-		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-
-		public float this[int index]
-		{
-			get { return index == 0 ? r : (index == 1 ? g : (index == 2 ? b : a)); }
-			set
-			{
-				if (index == 0)
-				{
-					r = value;
-				}
-				else if (index == 1)
-				{
-					g = value;
-				}
-				else if (index == 2)
-				{
-					b = value;
-				}
-				else
-				{
-					a = value;
-				}
-			}
-		}
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
