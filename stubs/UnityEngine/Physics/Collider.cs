@@ -115,7 +115,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		/// <summary>The mesh's box, else the renderer's world box, else a unit box.</summary>
 		public override Bounds bounds

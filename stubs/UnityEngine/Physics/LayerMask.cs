@@ -22,17 +22,10 @@ namespace UnityEngine
 
 		private int mask;
 
-		public int value { get { return mask; } set { mask = value; } }
-
 		/// <summary>The layer number of a name in the table, -1 for an unknown name.</summary>
 		public static int NameToLayer(string layerName)
 		{
 			return System.Array.IndexOf(names, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 && names[layer] != null ? names[layer] : "";
 		}
 
 		public static implicit operator int(LayerMask m) { return m.mask; }

@@ -22,14 +22,10 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
 		private static readonly HashSet<(Collider, Collider)> ignoredPairs = new HashSet<(Collider, Collider)>(new PairComparer());
@@ -73,16 +69,6 @@ namespace UnityEngine
 			ignoredLayers[layer2, layer1] = ignore;
 		}
 
-		public static void IgnoreLayerCollision(int layer1, int layer2)
-		{
-			IgnoreLayerCollision(layer1, layer2, true);
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return ignoredLayers[layer1, layer2];
-		}
-
 		/// <summary>Every enabled collider on an active object in layerMask whose world box the ray enters
 		/// within distance (triggers too, as in Unity 4).</summary>
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
@@ -102,16 +88,6 @@ namespace UnityEngine
 				}
 			}
 			return hits.ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float distance)
-		{
-			return RaycastAll(ray, distance, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers);
 		}
 
 		private static List<Collider> ActiveColliders()
