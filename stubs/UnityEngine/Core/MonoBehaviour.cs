@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.MonoBehaviour: the base of the game's scripts. The engine loop calls their
 // messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy...)
-// by name; this class adds coroutines, Invoke/InvokeRepeating and print.
+// by name; this class adds coroutines, Invoke and print.
 using System.Collections;
 
 namespace UnityEngine
@@ -46,51 +46,10 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
 
-		/// <summary>Stops the coroutines of this script that were started by that method name.</summary>
-		public void StopCoroutine(string methodName)
-		{
-			Engine.StopCoroutines(this, methodName, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Engine.StopCoroutines(this, null, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null, null);
-		}
-
 		/// <summary>Calls the method of that name after time seconds of game time.</summary>
 		public void Invoke(string methodName, float time)
 		{
 			Engine.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.CancelInvokes(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Engine.CancelInvokes(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Engine.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Engine.IsInvoking(this, methodName);
 		}
 	}
 }

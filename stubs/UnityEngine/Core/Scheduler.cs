@@ -175,14 +175,6 @@ namespace UnityEngine
 					call.done = true;
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeCall call in invokes)
-				if (!call.done && ReferenceEquals(call.owner, owner) && (method == null || call.method == method))
-					return true;
-			return false;
-		}
-
 		static void RunInvokes()
 		{
 			foreach (InvokeCall call in invokes.ToArray())
