@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		internal Engine.Wait wait;
 		internal int readyFrame;    // frame (or fixed step) from which it may resume

@@ -116,8 +116,8 @@ namespace UnityEngine
 				{
 					if (c is MonoBehaviour b)
 					{
-						StopCoroutines(b, null, null);
-						CancelInvokes(b, null);
+						StopCoroutines(b);
+						CancelInvokes(b);
 					}
 				}
 			}
@@ -247,7 +247,7 @@ namespace UnityEngine
 					if (c is MonoBehaviour b)
 					{
 						Deactivate(b);
-						StopCoroutines(b, null, null);
+						StopCoroutines(b);
 					}
 				}
 			}
@@ -272,7 +272,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour b)
 			{
 				Deactivate(b);
-				StopCoroutines(b, null, null);
+				StopCoroutines(b);
 				if (b.awoken)
 					Message(b, "OnDestroy");
 			}

@@ -76,7 +76,7 @@ namespace UnityEngine
 				else
 				{
 					Deactivate(b);
-					StopCoroutines(b, null, null);
+					StopCoroutines(b);
 				}
 			}
 			foreach (Transform child in t.children.ToArray())

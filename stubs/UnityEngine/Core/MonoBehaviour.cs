@@ -26,7 +26,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return Engine.StartCoroutine(this, routine, null);
+			return Engine.StartCoroutine(this, routine);
 		}
 
 		/// <summary>Starts the IEnumerator method of that name (private too, 0 or 1 parameter).</summary>
@@ -43,13 +43,13 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
 
 		/// <summary>Calls the method of that name after time seconds of game time.</summary>
 		public void Invoke(string methodName, float time)
 		{
-			Engine.AddInvoke(this, methodName, time, -1f);
+			Engine.AddInvoke(this, methodName, time);
 		}
 	}
 }

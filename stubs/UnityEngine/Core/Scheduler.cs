@@ -1,6 +1,6 @@
 // Part of the engine loop stand-in: coroutines (resumed by what they yield: null, WaitForSeconds on game
 // time, WaitForFixedUpdate, WaitForEndOfFrame, a nested Coroutine or IEnumerator, or anything with an
-// isDone property such as WWW and AsyncOperation) and Invoke/InvokeRepeating on game time.
+// isDone property such as WWW and AsyncOperation) and Invoke on game time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +25,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public double time;
-			public float repeatRate;
 			public bool done;
 		}
 
@@ -37,20 +36,19 @@ namespace UnityEngine
 
 		// --- coroutines ---
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			Coroutine c = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(c);
 			Resume(c);
 			return c;
 		}
 
-		/// <summary>Stops the owner's coroutines: those started by methodName, or that routine, or all.</summary>
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName, IEnumerator routine)
+		/// <summary>Stops all the owner's coroutines.</summary>
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines)
-				if (ReferenceEquals(c.owner, owner) && (methodName == null || c.methodName == methodName)
-					&& (routine == null || ReferenceEquals(c.routine, routine)))
+				if (ReferenceEquals(c.owner, owner))
 					c.done = true;
 		}
 
@@ -98,7 +96,7 @@ namespace UnityEngine
 			}
 			else if (yielded is Coroutine || yielded is IEnumerator)
 			{
-				Coroutine child = yielded as Coroutine ?? StartCoroutine(c.owner, (IEnumerator)yielded, null);
+				Coroutine child = yielded as Coroutine ?? StartCoroutine(c.owner, (IEnumerator)yielded);
 				if (!child.done)
 				{
 					c.wait = Wait.Nested;
@@ -163,15 +161,16 @@ namespace UnityEngine
 
 		// --- Invoke ---
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeatRate)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			invokes.Add(new InvokeCall { owner = owner, method = method, time = Time.now + time, repeatRate = repeatRate });
+			invokes.Add(new InvokeCall { owner = owner, method = method, time = Time.now + time });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		/// <summary>Cancels all the owner's pending Invoke calls.</summary>
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
 			foreach (InvokeCall call in invokes)
-				if (ReferenceEquals(call.owner, owner) && (method == null || call.method == method))
+				if (ReferenceEquals(call.owner, owner))
 					call.done = true;
 		}
 
@@ -181,10 +180,7 @@ namespace UnityEngine
 			{
 				if (call.done || call.owner.destroyed || Time.now + 1e-6 < call.time)
 					continue;
-				if (call.repeatRate > 0f)
-					call.time += call.repeatRate;
-				else
-					call.done = true;
+				call.done = true;
 				MethodInfo m = Pick(call.owner.GetType(), call.method, 0);
 				if (m == null)
 					Debug.LogError("Trying to Invoke method: " + call.owner.GetType().Name + "." + call.method + " couldn't be called.");
