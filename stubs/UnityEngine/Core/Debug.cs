@@ -15,34 +15,14 @@ namespace UnityEngine
 			Console.WriteLine(Text(message));
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Console.WriteLine("Warning: " + Text(message));
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
-		}
-
 		public static void LogError(object message)
 		{
 			Console.WriteLine("Error: " + Text(message));
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
-		public static void LogException(Exception exception)
-		{
-			Console.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message);
 		}
 	}
 }

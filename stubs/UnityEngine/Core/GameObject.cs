@@ -30,12 +30,6 @@ namespace UnityEngine
 			Engine.Register(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type type in components)
-				AddComponent(type);
-		}
-
 		public Transform transform
 		{
 			get { return transformComponent; }
@@ -71,13 +65,6 @@ namespace UnityEngine
 						return false;
 				return true;
 			}
-		}
-
-		/// <summary>Unity 3's flag: reads activeInHierarchy, sets like SetActive.</summary>
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		public void SetActive(bool value)
@@ -266,11 +253,6 @@ namespace UnityEngine
 					return found.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

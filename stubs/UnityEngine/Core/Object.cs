@@ -19,11 +19,6 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return id;
-		}
-
 		/// <summary>
 		/// Instantiate's copy of an object that is not a script: a shallow copy with its own id.
 		/// Engine types override it to copy deep state (a component's owner is set by the caller).
@@ -75,20 +70,10 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
-		/// <summary>Destroys the object at the end of the frame, or t seconds of game time later.</summary>
-		public static void Destroy(Object obj, float t)
-		{
-			Engine.QueueDestroy(obj, t);
-		}
-
+		/// <summary>Destroys the object at the end of the frame.</summary>
 		public static void Destroy(Object obj)
 		{
 			Engine.QueueDestroy(obj, 0f);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			Engine.DestroyNow(obj);
 		}
 
 		public static Object Instantiate(Object original)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: int, float and string values by key, kept in
+// Stand-in for UnityEngine.PlayerPrefs: int and string values by key, kept in
 // <Application.persistentDataPath>/PlayerPrefs.json. The file is read on first use (again when the
 // folder changes) and written by Save and by Engine.SendApplicationQuit.
 using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> ints = new Dictionary<string, int>();
-			public Dictionary<string, float> floats = new Dictionary<string, float>();
 			public Dictionary<string, string> strings = new Dictionary<string, string>();
 		}
 
@@ -42,7 +41,6 @@ namespace UnityEngine
 		static void Remove(string key)
 		{
 			Data.ints.Remove(key);
-			Data.floats.Remove(key);
 			Data.strings.Remove(key);
 		}
 
@@ -56,18 +54,6 @@ namespace UnityEngine
 		{
 			int value;
 			return Data.ints.TryGetValue(key, out value) ? value : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Remove(key);
-			Data.floats[key] = value;
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			float value;
-			return Data.floats.TryGetValue(key, out value) ? value : defaultValue;
 		}
 
 		public static void SetString(string key, string value)
@@ -84,18 +70,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string key)
 		{
-			return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			store = new Store();
-			storeFile = FilePath;
+			return Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key);
 		}
 
 		public static void Save()
