@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Boomlagoon.JSON;
 using UnityEngine;
 using Xunit;
@@ -30,8 +32,12 @@ namespace Tests
 		[Fact]
 		public void WithoutAPrizeTwoBottomButtonsRemain()
 		{
-			JSONValue prize = MenuState.jsonGameRoot.GetValue("prize");
-			MenuState.jsonGameRoot.Remove("prize");
+			JSONObject root = MenuState.jsonGameRoot, withoutPrize = new JSONObject();
+			foreach (KeyValuePair<string, JSONValue> pair in root)
+				if (pair.Key != "prize")
+					withoutPrize.Add(pair.Key, pair.Value);
+			FieldInfo gameRoot = typeof(MenuState).GetField("_jsonGameRoot", BindingFlags.NonPublic | BindingFlags.Static);
+			gameRoot.SetValue(null, withoutPrize);
 			try
 			{
 				Start("Menu");
@@ -42,7 +48,7 @@ namespace Tests
 			}
 			finally
 			{
-				MenuState.jsonGameRoot.Add("prize", prize);
+				gameRoot.SetValue(null, root);
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -249,8 +250,10 @@ namespace Tests
 		[Fact]
 		public void NoPrize_ButtonAndPanelGone()
 		{
-			JSONObject game = JSONObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Game.txt")));
-			game.Remove("prize");
+			JSONObject game = new JSONObject();
+			foreach (KeyValuePair<string, JSONValue> pair in JSONObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Game.txt"))))
+				if (pair.Key != "prize")
+					game.Add(pair.Key, pair.Value);
 			SetRoot("_jsonGameRoot", game);
 			StartMenu(0);
 			Assert.False(Active("MainMenuState/PrizeButton"));

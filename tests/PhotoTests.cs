@@ -86,7 +86,6 @@ namespace Tests
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
 			string url = MenuState.jsonEnvRoot.GetString("serverUrl");
-			MenuState.jsonEnvRoot.Remove("serverUrl");
 			MenuState.jsonEnvRoot.Add("serverUrl", "http://127.0.0.1:" + port + "/");
 			try
 			{
@@ -103,7 +102,6 @@ namespace Tests
 			}
 			finally
 			{
-				MenuState.jsonEnvRoot.Remove("serverUrl");
 				MenuState.jsonEnvRoot.Add("serverUrl", url);
 			}
 			string trophy = Path.Combine(dataPath, "Trophy.png");

@@ -22,7 +22,6 @@ namespace Boomlagoon.JSON
 		public JSONValue this[int index]
 		{
 			get { return values[index]; }
-			set { values[index] = value; }
 		}
 
 		public int Length

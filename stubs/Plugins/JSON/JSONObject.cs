@@ -19,28 +19,12 @@ namespace Boomlagoon.JSON
 			return value != null && value.Type == JSONValueType.Object ? value.Obj : null;
 		}
 
-		public JSONValue this[string key]
-		{
-			get { return GetValue(key); }
-			set { values[key] = value; }
-		}
-
-		public bool ContainsKey(string key)
-		{
-			return values.ContainsKey(key);
-		}
-
 		/// <summary>
 		/// A key added again replaces its value.
 		/// </summary>
 		public void Add(string key, JSONValue value)
 		{
 			values[key] = value;
-		}
-
-		public void Remove(string key)
-		{
-			values.Remove(key);
 		}
 
 		/// <summary>
