@@ -6,17 +6,11 @@ namespace HTMLEngine
 {
 	public abstract class HtFont
 	{
-		public string Face { get; private set; }
-		public int Size { get; private set; }
-		public bool Bold { get; private set; }
-		public bool Italic { get; private set; }
-
+		/// <summary>
+		/// Takes the font's face, size and style as the plug-in's does; nothing reads them, so they are not kept.
+		/// </summary>
 		protected HtFont(string face, int size, bool bold, bool italic)
 		{
-			Face = face;
-			Size = size;
-			Bold = bold;
-			Italic = italic;
 		}
 
 		/// <summary>
