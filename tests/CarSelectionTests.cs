@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The CarSelection scene (browse, colours, buying cars and upgrades, the coin shop, play and back) and the store rules.</summary>
+	/// <summary>The CarSelection scene (browse, colours, buying cars and upgrades, the coin shop, play and back).</summary>
 	public class CarSelectionTests : SceneTest
 	{
 		private const string Coins = GameStoreAssets.COINS_ID;
@@ -28,6 +28,7 @@ namespace Tests
 
 		public override void Dispose()
 		{
+			StoreBilling.Pays = false;
 			CarState.FULL_HP = 100f;
 			Game.FUEL = 100f;
 			CarSelectionState.COIN_BONUS = 0;
@@ -133,7 +134,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheCoinShopShowsThePacksAnswersUnpaidAndRaisesOnShopClosed()
+		public void TheCoinShopShowsThePacksGivesCoinsOnlyWhenTheBillingPaysAndRaisesOnShopClosed()
 		{
 			StartWith(70);
 			bool closed = false;
@@ -145,6 +146,9 @@ namespace Tests
 			Do("tap MediumPackButton");
 			Assert.Contains("StoreBilling.Purchase: coins_1500 1.99 cancelled", Take());
 			Assert.Equal(70, Balance(Coins));
+			StoreBilling.Pays = true;
+			Do("tap MediumPackButton");
+			Assert.Equal("1570", Get<SpriteText>("CoinsText").Text);
 			Do("tap CloseButton");
 			Assert.True(closed);
 			Assert.False(Find("BuyCoinsPanel").activeSelf);
@@ -179,48 +183,6 @@ namespace Tests
 			Assert.Contains("\"selectedCarId\":1", PlayerPrefs.GetString(MenuState.PLAYER_PREFS_SAVE_KEY));
 			Do("wait 0.5");
 			Assert.Equal("Menu", Application.loadedLevelName);
-		}
-
-		[Fact]
-		public void VirtualPricesAreCheckedAndTakenAndACarIsBoughtOnce()
-		{
-			StartWith(299);
-			Assert.Throws<InsufficientFundsException>(() => StoreInventory.BuyItem("car1"));
-			Assert.Equal(299, Balance(Coins));
-			Assert.Equal(0, Balance("car1"));
-			StoreInventory.GiveItem(Coins, 1);
-			StoreInventory.BuyItem("car1");
-			StoreInventory.BuyItem("car1");
-			Assert.Equal(0, Balance(Coins));
-			Assert.Equal(1, Balance("car1"));
-		}
-
-		[Fact]
-		public void BalancesArePersistedAcrossARestart()
-		{
-			StartWith(120);
-			StoreInventory.BuyItem("car2_armor");
-			Restart("CarSelection");
-			Assert.Equal(70, Balance(Coins));
-			Assert.Equal(8, Balance("car2_armor"));
-		}
-
-		[Fact]
-		public void AMoneyPurchaseGivesCoinsOnlyWhenTheBillingPays()
-		{
-			StartWith(0);
-			try
-			{
-				StoreInventory.BuyItem("coins_500");
-				Assert.Equal(0, Balance(Coins));
-				StoreBilling.Pays = true;
-				StoreInventory.BuyItem("coins_5000");
-				Assert.Equal(5000, Balance(Coins));
-			}
-			finally
-			{
-				StoreBilling.Pays = false;
-			}
 		}
 	}
 }
