@@ -58,12 +58,10 @@ namespace Player
 
 			// Steering: RaceGUI.Awake stretches the areas over the left and right 40% of the screen; nitro
 			// sits in the middle.
-			gui.leftArrowArea = Kit.Sprite("LeftArrowArea", t, -1f, -160f, 1f, 400f, gui, "OnLeftArrowPressed");
-			gui.rightArrowArea = Kit.Sprite("RightArrowArea", t, 1f, -160f, 1f, 400f, gui, "OnRightArrowPressed");
-			gui.nitroArea = Kit.Sprite("NitroArea", t, 0f, -250f, 256f, 220f, gui, "OnNitroPressed");
 			// The areas take the touches in front of the arrow and nitro sprites that they cover.
-			foreach (UIButton area in new[] { gui.leftArrowArea, gui.rightArrowArea, gui.nitroArea })
-				area.transform.localPosition += new Vector3(0f, 0f, -0.5f);
+			gui.leftArrowArea = Kit.Sprite("LeftArrowArea", t, -1f, -160f, 1f, 400f, gui, "OnLeftArrowPressed", -0.5f);
+			gui.rightArrowArea = Kit.Sprite("RightArrowArea", t, 1f, -160f, 1f, 400f, gui, "OnRightArrowPressed", -0.5f);
+			gui.nitroArea = Kit.Sprite("NitroArea", t, 0f, -250f, 256f, 220f, gui, "OnNitroPressed", -0.5f);
 			gui.arrowLeftButton = Kit.Sprite("ArrowLeftButton", t, -450f, -280f, 128f, 128f);
 			gui.arrowRightButton = Kit.Sprite("ArrowRightButton", t, 450f, -280f, 128f, 128f);
 			gui.nitroButtonReleased = Kit.Sprite("NitroButtonReleased", t, 0f, -280f, 128f, 128f);
