@@ -1,3 +1,4 @@
+using System.Linq;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -171,6 +172,9 @@ namespace Tests
 			Do("wait 0.3");
 			Assert.Equal("Loading", Application.loadedLevelName);
 			Assert.Equal("Gameplay", LoadingState.levelToLoad);
+			Restart("CarSelection");
+			Assert.Equal(3, GameStateBase.levels.Count(l => l.stars > 0));
+			Assert.Equal(Get<CarSelectionState>("CarSelectionState").CAR_COLOR_4, Find("Car2").renderer.sharedMaterial.color);
 		}
 
 		[Fact]

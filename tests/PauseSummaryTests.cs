@@ -83,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void PauseSlidesInFreezesTheRaceSwitchesSettingsAndPlayResumesWithTheVelocities()
 		{
-			Race(0);
+			Race(-1);
 			List<ObstacleController> obstacles = Field<List<ObstacleController>>(game, "obstacles");
 			while (obstacles.Count == 0)
 				Do("wait 0.5");
@@ -337,7 +337,7 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(0, 1, 7, 0, 20)]
+		[InlineData(-1, 1, 7, 0, 20)]
 		[InlineData(1, 2, 7, 20, 30 + 2)]
 		[InlineData(4, 3, 10, 15, 50 + 2)]
 		[InlineData(6, 0, 45, 10, 5)]

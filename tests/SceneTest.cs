@@ -58,6 +58,7 @@ namespace Tests
 		{
 			Engine.SendApplicationQuit();
 			GameStateBase.currentLevel = -1;
+			GameStateBase.levels.Clear();
 			Start(scene);
 		}
 

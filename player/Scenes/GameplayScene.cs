@@ -14,9 +14,6 @@ namespace Player
 
 		public static void Build()
 		{
-			// A direct start has no level list yet: load it as the menu does.
-			if (GameStateBase.levels.Count == 0)
-				GameStateBase.Init();
 			Layers();
 			UIManager uiManager = Kit.Add<UIManager>("UIManager");
 			click = Kit.Sound("ButtonClick", null, 0.2f);
