@@ -112,6 +112,11 @@ namespace Tests
 			Assert.Equal("laneracer-android", client.GetString("appkey"));
 			Assert.Equal("1280x720", client.GetString("resolution"));
 			Assert.Equal(0, Queue.Length);
+
+			// The race scene's own copy destroys itself in Awake: it posts nothing.
+			Application.LoadLevel("Gameplay");
+			Settle();
+			Assert.DoesNotContain("post data", Take());
 		}
 
 		[Fact]

@@ -93,13 +93,25 @@ namespace UnityEngine
 				foreach (MonoBehaviour b in batch)
 				{
 					b.startQueued = false;
-					if (b.live && !b.started && !b.destroyed && b.owner.inScene)
+					if (b.live && !b.started && !b.destroyed && b.owner.inScene && !Doomed(b))
 					{
 						b.started = true;
 						Message(b, "Start");
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Queued for destruction at the end of this frame, the script or its object or a parent: as in Unity,
+		/// a script destroyed before its Start (in its own Awake) gets no Start and so no Update.
+		/// </summary>
+		static bool Doomed(MonoBehaviour b)
+		{
+			for (Transform t = b.owner.transform; t != null; t = t.parentTransform)
+				if (destroyQueue.Exists(e => ReferenceEquals(e.Key, t.owner)))
+					return true;
+			return destroyQueue.Exists(e => ReferenceEquals(e.Key, b));
 		}
 
 		/// <summary>The message to every started, enabled script on an active scene object.</summary>
