@@ -299,7 +299,7 @@ namespace Tests
 		public void RearAndHeadOnCollisionsDamageSkidDodgeShakeSparkAndThrowTheObstacleOffTheRoad()
 		{
 			Race(0);
-			ObstacleController rear = Obstacle(20f, 2, 10f);
+			ObstacleController rear = Obstacle(20f, 2, 20f);
 			for (int frame = 0; frame < 60 && game.carState.GetHp() == 100f; frame++)
 				Engine.Step();
 			Assert.Equal(70f, game.carState.GetHp());
@@ -308,9 +308,10 @@ namespace Tests
 			Assert.True(rear.crashed && rear.rigidbody.useGravity && !rear.walkLoft.enabled);
 			Vector3 hit = rear.transform.position;
 			Do("wait 0.5");
+			Assert.Equal(70f, game.carState.GetHp());
 			Assert.NotEqual(2, Lane);
 			Assert.NotEqual(Quaternion.identity, car.carObject.transform.localRotation);
-			Assert.True((rear.transform.position - hit).magnitude > 3f && rear.transform.position.y < hit.y - 0.5f);
+			Assert.True((rear.transform.position - hit).magnitude > 2f && rear.transform.position.y < hit.y - 0.5f);
 			Assert.True(game.carState.carNormalObject.activeSelf);
 
 			ObstacleController headOn = Obstacle(40f, Lane, -15f);

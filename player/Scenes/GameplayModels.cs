@@ -239,7 +239,9 @@ namespace Player
 			{
 				o.layer = OBSTACLES;
 				Box(o, new Vector3(0f, height / 2f, 0f), new Vector3(2f, height, length));
-				Body(o, false);
+				// Heavy enough that the crash's push leaves it slower than the slowed car, which drives on
+				// through it: one crash, one hit.
+				Body(o, false).mass = 2.5f;
 				o.AddComponent<MegaWalkLoftSmooth>();
 				ObstacleController controller = o.AddComponent<ObstacleController>();
 				ObstacleCollisionDetector detector = o.AddComponent<ObstacleCollisionDetector>();

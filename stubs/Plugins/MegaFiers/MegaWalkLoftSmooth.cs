@@ -42,6 +42,15 @@ public class MegaWalkLoftSmooth : MonoBehaviour
 		transform.rotation = Quaternion.LookRotation(forward, up) * Quaternion.Euler(rotate);
 	}
 
+	/// <summary>
+	/// After each fixed step too, where its script moves alpha, so that physics sees its collider where
+	/// alpha is: a box moved only once a frame stands still through a frame's second step.
+	/// </summary>
+	private void FixedUpdate()
+	{
+		LateUpdate();
+	}
+
 	private void LateUpdate()
 	{
 		if (surfaceLoft != null)
