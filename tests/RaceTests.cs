@@ -236,6 +236,7 @@ namespace Tests
 			{
 				Assert.Equal(0f, Field<Vector3[]>(game.raceGui, "powerupsDestPos")[powerup].y);
 				Assert.NotEqual("", game.raceGui.powerupsTime[powerup].Text);
+				Assert.Equal(powerup == 0 || powerup == 3 ? Game.GOOD_ITEM_COLOR : Game.BAD_ITEM_COLOR, game.raceGui.powerups[powerup].GetComponent<UIButton>().color);
 			}
 			Renderer bus = game.busPrefab.GetComponentInChildren<Renderer>();
 			switch (type)
@@ -324,6 +325,7 @@ namespace Tests
 		public void NitroModeIsWonByNitroSecondsThenTheEngineFadesAndTheSummaryShowsAfterTheFinishFlight()
 		{
 			Race(0);
+			Assert.Equal(1280f + 2f, Get<BTButton>("ObjectiveBorder").width);
 			Do("key Space", "wait 9.9");
 			Assert.False(game.IsGameOver());
 			Do("wait 0.2");

@@ -37,6 +37,9 @@ namespace Player
 			gui.objectiveEmptyImage = Kit.Sprite("ObjectiveEmpty", t, 0f, 325f, 400f, 24f);
 			gui.objectiveProgressBar = Kit.Sprite<UIProgressBar>("ObjectiveBar", t, 0f, 325f, 400f, 24f);
 			gui.objectiveProgressBarBorder = Kit.Sprite<BTButton>("ObjectiveBorder", t, 0f, 325f, 412f, 30f);
+			MiddleFitter fitter = gui.objectiveProgressBarBorder.gameObject.AddComponent<MiddleFitter>();
+			fitter.raceCamera = guiCamera;
+			fitter.button = gui.objectiveProgressBarBorder;
 			gui.objectiveSpriteText = Kit.Label("ObjectiveText", t, 0f, 290f);
 			gui.pipeImage = Kit.Sprite("PipeImage", gui.objectiveProgressBar.transform, 0f, 0f, 6f, 30f);
 			GatePipe pipe = gui.pipeImage.gameObject.AddComponent<GatePipe>();
@@ -53,6 +56,11 @@ namespace Player
 			for (int i = 0; i < POWERUPS.Length; i++)
 			{
 				gui.powerups[i] = Kit.Sprite("Powerup" + POWERUPS[i], powerups, 0f, 0f).gameObject;
+				// Tinted as Game tints the items themselves.
+				if (POWERUPS[i] == "Invulnerability" || POWERUPS[i] == "SloMo")
+					gui.powerups[i].AddComponent<GoodItemBackgroundColorizer>();
+				else
+					gui.powerups[i].AddComponent<BadItemBackgroundColorizer>();
 				gui.powerupsTime[i] = Kit.Label("Time", gui.powerups[i].transform, 0f, -45f);
 			}
 
