@@ -36,7 +36,8 @@ namespace Player
 			gui.timeIconRedImage = Kit.Sprite("TimeIconRed", t, -420f, 300f, 24f, 24f);
 			gui.objectiveEmptyImage = Kit.Sprite("ObjectiveEmpty", t, 0f, 325f, 400f, 24f);
 			gui.objectiveProgressBar = Kit.Sprite<UIProgressBar>("ObjectiveBar", t, 0f, 325f, 400f, 24f);
-			gui.objectiveProgressBarBorder = Kit.Sprite<BTButton>("ObjectiveBorder", t, 0f, 325f, 412f, 30f);
+			// Widened across the screen by MiddleFitter, behind the pause button that it passes.
+			gui.objectiveProgressBarBorder = Kit.Sprite<BTButton>("ObjectiveBorder", t, 0f, 325f, 412f, 30f, null, "", 0.1f);
 			MiddleFitter fitter = gui.objectiveProgressBarBorder.gameObject.AddComponent<MiddleFitter>();
 			fitter.raceCamera = guiCamera;
 			fitter.button = gui.objectiveProgressBarBorder;
