@@ -269,7 +269,10 @@ namespace Tests
 			Assert.Equal("Coins: 9 + 2 (20% bonus)\nPoints: " + points, Get<SpriteText>("SummaryText").Text);
 			Assert.Equal("Perfect race!\nAll three stars!", Get<SpriteText>("WinText").Text);
 			Assert.Equal(Vector3.one, Find("Star3").transform.localScale);
-			Assert.True(Engine.AllObjects.Count(o => o.name == "StarParticles(Clone)") >= 3);
+			GameObject[] sparkles = Engine.AllObjects.Where(o => o.name == "StarParticles(Clone)").ToArray();
+			Assert.NotEmpty(sparkles);
+			Do("wait 3");
+			Assert.All(sparkles, o => Assert.True(o == null));
 			Assert.False(Find("LoseMan").activeSelf);
 			Assert.True(Find("GoToMenuContainer/GoToMenuButton").activeSelf);
 

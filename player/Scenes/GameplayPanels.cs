@@ -148,7 +148,14 @@ namespace Player
 
 			summary.winAudio = Kit.Sound("Win", s, 2f);
 			summary.loseAudio = Kit.Sound("Lose", s, 2f);
-			summary.starParticlePrefab = Kit.Prefab("StarParticles", o => o.AddComponent<ParticleEmitter>().emit = false).transform;
+			// A one-shot burst that removes its copy once its particles are gone.
+			summary.starParticlePrefab = Kit.Prefab("StarParticles", o =>
+			{
+				ParticleSystem burst = o.AddComponent<CFX_AutoDestructShuriken>().GetComponent<ParticleSystem>();
+				burst.loop = false;
+				burst.duration = 1f;
+				burst.startLifetime = 1f;
+			}).transform;
 			return summary;
 		}
 
