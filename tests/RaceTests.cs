@@ -105,6 +105,9 @@ namespace Tests
 			string[] scenery = { "Bush(Clone)", "ConiferousTree(Clone)", "LeafyTree(Clone)", "MountainRocks(Clone)" };
 			Assert.Equal(miami ? (int)(length / 15f) : 2 * (int)(length / 50f), Engine.AllObjects.Count(o => scenery.Contains(o.name)));
 			Assert.Equal(level % 4 == 1 || level % 4 == 2 ? 1 : 0, Engine.AllObjects.Count(o => o.name == "Boat(Clone)"));
+			GameObject water = Find(track + "(Clone)/Water");
+			Assert.Equal(level % 4 == 1 || level % 4 == 2, water != null);
+			Vector2 waves = water != null ? water.renderer.material.mainTextureOffset : Vector2.zero;
 			Assert.Same(miami ? game.skyboxMiami : game.skyboxMountains, game.carCamera.GetComponent<Skybox>().material);
 
 			Transform rig = Find("CameraRig").transform;
@@ -133,6 +136,8 @@ namespace Tests
 			Assert.Equal(-7.5f, rig.localPosition.z, 1);
 			Do("wait 1");
 			Assert.Equal(1f - 1f / specific.time, Get<UIProgressBar>("TimeBar").Value, 1);
+			if (water != null)
+				Assert.NotEqual(waves, water.renderer.material.mainTextureOffset);
 		}
 
 		[Fact]

@@ -92,7 +92,7 @@ namespace Player
 		/// <summary>
 		/// A track: the loft (asphalt, lines and barriers on the asphalt section, then the verge and the
 		/// scenery layers on the environment section), the lanes, the asphalt material, and for the sea and
-		/// lake settings the boat circles.
+		/// lake settings the water and the boat circles.
 		/// </summary>
 		private static GameObject Track(string name, bool miami, bool boats)
 		{
@@ -133,6 +133,7 @@ namespace Player
 				loft.Layers = list.ToArray();
 				if (boats)
 				{
+					Part("Water", o.transform, 0f, -1f, 0f).AddComponent<WaterAnimator>();
 					foreach (string direction in new[] { "CCW", "CW" })
 					{
 						GameObject circle = Kit.Obj("BoatCircle" + direction, o.transform, direction == "CCW" ? 30f : -30f, -1f, 0f);
