@@ -22,10 +22,13 @@ namespace Player
 			Scenes.RegisterResources();
 			// A direct start loads the save as the menu would on the way there (the Menu loads it itself),
 			// and plays the level that Game picks for a fresh start.
-			if (scene != "Menu" && GameStateBase.levels.Count == 0)
-				GameStateBase.Init();
-			if (scene != "Menu" && GameStateBase.currentLevel < 0)
-				GameStateBase.currentLevel = 0;
+			if (scene != "Menu")
+			{
+				if (GameStateBase.levels.Count == 0)
+					GameStateBase.Init();
+				if (GameStateBase.currentLevel < 0)
+					GameStateBase.currentLevel = 0;
+			}
 			Engine.LoadScene(scene, false);
 			Engine.Step();
 		}
