@@ -141,8 +141,9 @@ public class CarSelectionState : MonoBehaviour {
   }
   
   /// <summary>
-  /// Holds the action run by OnConfirmed; BuyUpgrade and BuyCar add to it with +=, and both popup
-  /// handlers clear it to null afterwards.
+  /// Holds the action run by OnConfirmed; BuyUpgrade and BuyCar replace it, so a second press while
+  /// the popup is open queues only the newest purchase, and both popup handlers clear it to null
+  /// afterwards.
   /// </summary>
   private System.Action OnPopupConfirm = (() => { }); 
 
@@ -611,7 +612,7 @@ public class CarSelectionState : MonoBehaviour {
     string itemId = "car" + car + "_" + name;
     
     if (Soomla.Store.StoreInventory.GetItemBalance("currency_coins") >= GameStoreAssets.UPGRADE_PRICE) {
-      OnPopupConfirm += () => {
+      OnPopupConfirm = () => {
         Soomla.Store.StoreInventory.BuyItem(itemId);
         UpdateUpgradePrices(true);
       };
@@ -662,7 +663,7 @@ public class CarSelectionState : MonoBehaviour {
     Debug.Log(car);
     if (coins >= GameStoreAssets.CAR_PRICE[car]) {
       // The car index is captured now, so confirming buys the car shown when the popup opened.
-      OnPopupConfirm += () => {
+      OnPopupConfirm = () => {
         Soomla.Store.StoreInventory.BuyItem("car" + car);
       };
       

@@ -110,11 +110,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UpgradesAddALevelPerConfirmedPurchaseUpToTheCapAndStartingBalancesComeOnce()
+		public void UpgradesAddALevelPerConfirmedPurchaseEvenWhenPressedTwiceUpToTheCapAndStartingBalancesComeOnce()
 		{
 			StartWith(200);
 			Assert.Equal(0.1f, Get<UISlider>("FuelSlider").Value, 3);
-			for (int i = 0; i < 3; i++)
+			Do("tap FuelButton", "tap FuelButton", "tap OkButton");
+			Assert.Equal(3, Balance("car0_fuel"));
+			for (int i = 0; i < 2; i++)
 				Do("tap FuelButton", "tap OkButton");
 			Do("tap ArmorButton", "tap CancelButton", "tap CoinBonusButton", "tap OkButton");
 			Assert.Equal(5, Balance("car0_fuel"));
