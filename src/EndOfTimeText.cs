@@ -2,13 +2,23 @@ using UnityEngine;
 
 public class EndOfTimeText : MonoBehaviour
 {
+	private Vector3 fullScale;
+	
+	/// <summary>
+	/// Keeps the scale the text is shown at, since FadeOut leaves it doubled.
+	/// </summary>
+	void Awake()
+	{
+		fullScale = gameObject.transform.localScale;
+	}
+	
 	/// <summary>
 	/// Pops from zero to the original scale in 0.5 s, holds full alpha for 3 s, then fades out.
 	/// Estimated time keeps it running while game time is scaled or paused.
 	/// </summary>
 	public void StartAnimation()
 	{
-		Vector3 sv = gameObject.transform.localScale;
+		Vector3 sv = fullScale;
 		gameObject.transform.localScale = new Vector3(0f, 0f, 0f);
 		
 		LeanTween.scale(gameObject, sv, 0.5f).setEase(LeanTweenType.easeOutBack).setUseEstimatedTime(true);

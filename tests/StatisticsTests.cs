@@ -236,6 +236,8 @@ namespace Tests
 			Assert.Equal(comboHiddenX, Find("ComboText").transform.localPosition.x, 1);
 			Assert.True(Find("Powerups/PowerupInvulnerability").transform.localPosition.y < -400f);
 			Assert.False(Find("EndOfTimeText").activeSelf);
+			Do("key T", "wait 1");
+			Assert.Equal(Vector3.one, Find("EndOfTimeText").transform.localScale);
 
 			Do("tap PauseButton");
 			Assert.Contains("pause pressed!", Printed);
