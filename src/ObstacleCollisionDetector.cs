@@ -110,5 +110,6 @@ public class ObstacleCollisionDetector : MonoBehaviour {
 		GetComponent<MegaWalkLoftSmooth>().enabled = true;
 		rigidbody.useGravity = false;
 		crashed = false;
+		SetCarObject(false);
 	}
 }

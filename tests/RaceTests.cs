@@ -302,7 +302,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RearAndHeadOnCollisionsDamageSkidDodgeShakeSparkAndThrowTheObstacleOffTheRoad()
+		public void RearAndHeadOnCollisionsDamageSkidDodgeShakeSparkAndThrowTheObstacleOffTheRoadUntilItIsReused()
 		{
 			Race(0);
 			ObstacleController rear = Obstacle(20f, 2, 20f);
@@ -324,6 +324,13 @@ namespace Tests
 			Do("wait 1.5");
 			Assert.True(headOn.crashed && game.carState.GetHp() == 25f);
 			Assert.True(game.carState.carCrashedObject.activeSelf && !game.carState.carNormalObject.activeSelf && game.detailedSmoke.emit);
+
+			Call("ReleaseObstacle", rear.gameObject);
+			while (Obstacle(100f, 0, 0f) != rear)
+			{
+			}
+			ObstacleCollisionDetector reused = rear.GetComponent<ObstacleCollisionDetector>();
+			Assert.True(reused.carNormalObject.activeSelf && !reused.carCrashedObject.activeSelf);
 		}
 
 		[Fact]
