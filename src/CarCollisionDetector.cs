@@ -138,7 +138,9 @@ public class CarCollisionDetector : MonoBehaviour
             // hit; zero speed on either counts as head-on.
             bool isHittingFromBehind = carController.GetSpeed() * obstacleController.speed > 0.0f;
             float damage = (isHittingFromBehind ? HIT_DAMAGE : HEAD_ON_HIT_DAMAGE);
-            if (!game.IsGameOver())
+            // A car already at zero hp waits on the save-me prompt, so a further hit must not add
+            // another wreck and game-over handler to it.
+            if (!game.IsGameOver() && carState.GetHp() > 0.0f)
             {
                 // Damage is skipped while invulnerable, but the HP check below still runs.
                 if (carState.GetInvulnerabilityTimer() == 0.0f)
@@ -239,7 +241,7 @@ public class CarCollisionDetector : MonoBehaviour
                         break;
                     
                     case Item.Type.Bomb:
-                        if (carState.GetInvulnerabilityTimer() == 0.0f && !game.IsGameOver())
+                        if (carState.GetInvulnerabilityTimer() == 0.0f && !game.IsGameOver() && carState.GetHp() > 0.0f)
                         {
                             StartCoroutine(Vibrate());
 

@@ -325,6 +325,12 @@ namespace Tests
 			Assert.True(headOn.crashed && game.carState.GetHp() == 25f);
 			Assert.True(game.carState.carCrashedObject.activeSelf && !game.carState.carNormalObject.activeSelf && game.detailedSmoke.emit);
 
+			Obstacle(10f, Lane, 5f);
+			Obstacle(10f, Lane, 5f);
+			for (int frame = 0; frame < 60 && !SaveMe.Instance.isShowed; frame++)
+				Engine.Step();
+			Assert.Equal(3, SaveMe.Instance.OnWasted.GetInvocationList().Length);
+
 			Call("ReleaseObstacle", rear.gameObject);
 			while (Obstacle(100f, 0, 0f) != rear)
 			{
