@@ -401,6 +401,8 @@ namespace Tests
 			{
 				ItemController gate = Field<List<ItemController>>(game, "gates").First(g => g.GetComponent<Gate>().id == id);
 				int lane = id == 0 ? gate.GetLane() : (gate.GetLane() + 2) % 4;
+				// The first gate is passed without touching its MissedCollider, so only its hit is remembered.
+				gate.transform.Find("MissedCollider").gameObject.SetActive(id != 0);
 				while (Lane != lane)
 					Do(Lane < lane ? "key D" : "key A", "wait 0.4");
 				float clock = Timer + game.totalPlayingTime;
