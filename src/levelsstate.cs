@@ -244,10 +244,12 @@ public class LevelsState : MonoBehaviour
 				int levelIndex = i*6+j;
 
 				Transform level = item.transform.Find("LevelBar" + (j+1));
+				UIButton button = level.GetComponentInChildren<UIButton>();
+				Transform starBar = button.transform.FindChild("StarBar");
 				
-				GameObject star1 = level.Find("Star1").gameObject;
-				GameObject star2 = level.Find("Star2").gameObject;
-				GameObject star3 = level.Find("Star3").gameObject;
+				GameObject star1 = starBar.Find("Star1").gameObject;
+				GameObject star2 = starBar.Find("Star2").gameObject;
+				GameObject star3 = starBar.Find("Star3").gameObject;
 
 				int levelStars = GameStateBase.levels[levelIndex].stars;
 				star1.SetActive(levelStars >= 1);
