@@ -259,7 +259,9 @@ public class LevelsState : MonoBehaviour
 				SpriteText text = level.Find("LevelText").GetComponentInChildren<SpriteText>();
 				if(!setPlayNowOrWinMoreToPlay)
 				{
+					button.SetColor(MenuState.GetColor(MenuState.jsonParamsRoot.GetObject("menu").GetObject("playBgColor")));
 					text.Text = "Level " + (levelIndex+1);
+					text.transform.localPosition = new Vector3(-72, 0, 0);
 				}
 				else
 				{
