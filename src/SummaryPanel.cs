@@ -657,6 +657,9 @@ public class SummaryPanel : MonoBehaviour
 
             nextContainer.transform.localPosition = new Vector3(1000.0f, -1000.0f);
 
+            // A win on the last level hid it.
+            goToMenuButton.gameObject.SetActive(true);
+
             for (int i = 0; i < greyStars.Length; ++i)
             {
                 greyStars[i].localScale = Vector3.zero;
