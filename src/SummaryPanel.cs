@@ -127,6 +127,7 @@ public class SummaryPanel : MonoBehaviour
         lastStar1 = lastStar2 = lastStar3 = -1000.0f;
 
         currPercents = 0;
+        currCoins = 0;
         iTween.Stop(gameObject);
         UpdateTimeAndPercentText();
 
