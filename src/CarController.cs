@@ -73,6 +73,8 @@ public class CarController : MonoBehaviour
 	[HideInInspector]
 	public float actualStartPosition;
 	float nitroCurrentFactor;
+	// Time of the last nitro ramp step, so the several GetSpeed calls of one step ramp once.
+	float nitroRampTime = -1.0f;
 	
 	float carEngineConstantSpeedMaxVolume;
 	float carEngineConstantSpeedVolumeChange;
@@ -546,10 +548,10 @@ public class CarController : MonoBehaviour
 			nitroFactor = NITRO_SPEED_MULTIPLIER;
 		}
 		
-		// This ramp advances on every call, so each extra GetSpeed call in a frame moves the nitro
-		// factor further.
-		if (nitroCurrentFactor != nitroFactor)
+		// The ramp advances once per time step, however many GetSpeed calls that step makes.
+		if (nitroCurrentFactor != nitroFactor && nitroRampTime != Time.time)
 		{
+			nitroRampTime = Time.time;
 			if (nitroCurrentFactor < nitroFactor)
 			{
 				// Both ramps move by the same 0.4 span: rising takes NITRO_ACCEL_TIME (0.5 s,
