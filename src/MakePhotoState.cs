@@ -247,7 +247,9 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   private void SendToFriend()
   {
-    File.WriteAllBytes(Application.persistentDataPath + "/Trophy.png", this.MakeTrophyWithPhoto(new Vector2((float) this.photoImage.width, (float) this.photoImage.height)).EncodeToPNG());
+    Texture2D trophy = this.MakeTrophyWithPhoto(new Vector2((float) this.photoImage.width, (float) this.photoImage.height));
+    File.WriteAllBytes(Application.persistentDataPath + "/Trophy.png", trophy.EncodeToPNG());
+    UnityEngine.Object.Destroy((UnityEngine.Object) trophy);
     new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("sharePhoto", (object) MenuState.jsonParamsRoot.GetString("shareMsgTitle"), (object) this.CreateMailBody(), (object) MenuState.jsonParamsRoot.GetString("shareViaLabel"), (object) (Application.persistentDataPath + "/Trophy.png"));
   }
 
@@ -344,6 +346,8 @@ public class MakePhotoState : MonoBehaviour
     tex.Apply();
     Texture2D texture2D1 = this.ScaleTexture(tex, destination1.width, destination1.height);
     Color[] pixels3 = texture2D1.GetPixels();
+    UnityEngine.Object.Destroy((UnityEngine.Object) tex);
+    UnityEngine.Object.Destroy((UnityEngine.Object) texture2D1);
     Color[] pixels4 = new Color[int2.x * int2.y];
     Color[] pixels5 = this.cupOriginal.GetPixels();
     Color[] pixels6 = this.plateImage.GetPixels();
@@ -371,10 +375,10 @@ public class MakePhotoState : MonoBehaviour
         pixels4[destination2.x + index1 + int2.x * (destination2.y + index2)].a = 1f;
       }
     }
-    // The logo field is replaced by its 100x100 copy, so later calls rescale an already scaled
-    // logo.
-    this.logo = this.ScaleTexture(this.logo, destination3.width, destination3.height);
-    Color[] pixels7 = this.logo.GetPixels();
+    // The logo is scaled to a 100x100 copy that is dropped once its pixels are read.
+    Texture2D texture2D3 = this.ScaleTexture(this.logo, destination3.width, destination3.height);
+    Color[] pixels7 = texture2D3.GetPixels();
+    UnityEngine.Object.Destroy((UnityEngine.Object) texture2D3);
     for (int index1 = 0; index1 < destination3.width; ++index1)
     {
       for (int index2 = 0; index2 < destination3.height; ++index2)
