@@ -199,7 +199,8 @@ public class MakePhotoState : MonoBehaviour
       // CloseCameraAndGoToMenu restore the default with -1.
       Application.targetFrameRate = 60;
     }
-    this.takingPhoto = true;
+    // With no camera there is no feed to take a photo from.
+    this.takingPhoto = (UnityEngine.Object) this.webCamTexture != (UnityEngine.Object) null;
     this.openCameraButton.gameObject.SetActive(false);
     this.makePhotoButton.gameObject.SetActive(true);
   }
