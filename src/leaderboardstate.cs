@@ -172,7 +172,7 @@ public class LeaderboardState : MonoBehaviour
                     connectionError.SetActive(true);
                     loading.SetActive(false);
                 }
-                else if(Communication.Instance.GetHighscoresData().records.Count != 0)
+                else
                 {
                     list.transform.gameObject.SetActive(true);
                     connectionError.SetActive(false);
