@@ -22,10 +22,13 @@ namespace HTMLEngine.EZGUI
 			HtmlFont font = new HtmlFont( face, size, bold, italic );
 			font.parent = transform.parent;
 			// Bold takes the second font only when one is configured; otherwise the first is used.
-			font.spriteText = (SpriteText)Instantiate(fonts[0]);
 			if(bold && fonts.Length > 1)
 			{
 				font.spriteText = (SpriteText)Instantiate(fonts[1]);
+			}
+			else
+			{
+				font.spriteText = (SpriteText)Instantiate(fonts[0]);
 			}
 			return font;
 		}
