@@ -243,7 +243,10 @@ public class CarCollisionDetector : MonoBehaviour
                     case Item.Type.Bomb:
                         if (carState.GetInvulnerabilityTimer() == 0.0f && !game.IsGameOver() && carState.GetHp() > 0.0f)
                         {
-                            StartCoroutine(Vibrate());
+                            if (PauseGame.vibration)
+                            {
+                                StartCoroutine(Vibrate());
+                            }
 
                             // CarCrash only registers the wreck handler and shows the prompt; HP
                             // is emptied afterwards.
