@@ -627,6 +627,7 @@ public class Game : MonoBehaviour
 		RenderTexture.active = rt;
 		preloadCamera.targetTexture = null;
 		RenderTexture.active = null;
+		Destroy(rt);
 		Destroy(preloadObjects);
 		Destroy(preloadCamera.gameObject);
 	}
