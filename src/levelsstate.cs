@@ -233,6 +233,8 @@ public class LevelsState : MonoBehaviour
 	{
 		bool setPlayNowOrWinMoreToPlay = false;
 		
+		JSONObject menuObject = MenuState.jsonParamsRoot.GetObject("menu");
+		
 		for(int i=0; i<panels.Count;i++)
 		{
 			int panelSize = Mathf.Min(GameStateBase.levels.Count-i*6, 6);
@@ -259,7 +261,7 @@ public class LevelsState : MonoBehaviour
 				SpriteText text = level.Find("LevelText").GetComponentInChildren<SpriteText>();
 				if(!setPlayNowOrWinMoreToPlay)
 				{
-					button.SetColor(MenuState.GetColor(MenuState.jsonParamsRoot.GetObject("menu").GetObject("playBgColor")));
+					button.SetColor(MenuState.GetColor(menuObject.GetObject("playBgColor")));
 					text.Text = "Level " + (levelIndex+1);
 					text.transform.localPosition = new Vector3(-72, 0, 0);
 				}
