@@ -51,11 +51,11 @@ public class MakePhotoState : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) MakePhotoState.instance == (UnityEngine.Object) null)
+      if (MakePhotoState.instance == null)
       {
         GameObject gameObject = GameObject.Find(nameof (MakePhotoState));
-        if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
-          Debug.LogError((object) ("Can not found " + nameof (MakePhotoState) + "!"));
+        if (gameObject == null)
+          Debug.LogError("Can not found " + nameof (MakePhotoState) + "!");
         MakePhotoState.instance = gameObject.GetComponent<MakePhotoState>();
       }
       return MakePhotoState.instance;
@@ -68,7 +68,7 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   public void OnApplicationQuit()
   {
-    MakePhotoState.instance = (MakePhotoState) null;
+    MakePhotoState.instance = null;
   }
 
   private void Awake()
@@ -80,15 +80,15 @@ public class MakePhotoState : MonoBehaviour
   {
     // A photo saved by an earlier session is restored; the 4x4 texture is only a placeholder that
     // LoadImage resizes to the file's real size.
-    if (File.Exists(Application.persistentDataPath + "/TrophyPhoto.png"))
+    if (File.Exists(Application.persistentDataPath + PHOTO_FILENAME))
     {
       this.photoImage = new Texture2D(4, 4);
-      this.photoImage.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/TrophyPhoto.png"));
-      this.photoObject.renderer.material.mainTexture = (Texture) this.photoImage;
+      this.photoImage.LoadImage(File.ReadAllBytes(Application.persistentDataPath + PHOTO_FILENAME));
+      this.photoObject.renderer.material.mainTexture = this.photoImage;
     }
     else
     {
-      this.photoImage = (Texture2D) null;
+      this.photoImage = null;
       this.photoObject.renderer.material.mainTexture = this.empty;
     }
     this.clientText.Text = MenuState.jsonParamsRoot.GetObject("menu").GetObject("screens").GetObject("makePhoto").GetString("clientText");
@@ -99,7 +99,7 @@ public class MakePhotoState : MonoBehaviour
   {
     // Only while the live camera feed is shown does the preview follow the device's reported video
     // rotation.
-    if (!this.takingPhoto || !((UnityEngine.Object) this.webCamTexture != (UnityEngine.Object) null))
+    if (!this.takingPhoto || this.webCamTexture == null)
       return;
     this.photoObject.transform.rotation = Quaternion.AngleAxis((float) this.webCamTexture.videoRotationAngle, Vector3.forward);
   }
@@ -126,15 +126,15 @@ public class MakePhotoState : MonoBehaviour
     this.SetNick(Session.GetNick());
     // The player's nick appears from 32% on; the photo, plate and camera button appear from 90%
     // on.
-    this.playerText.gameObject.SetActive((double) this.trophyProgress >= 32.0);
-    this.clientText.gameObject.SetActive((double) this.trophyProgress < 90.0);
-    this.screenTitle.gameObject.SetActive((double) this.trophyProgress < 90.0);
-    this.photoObject.gameObject.SetActive((double) this.trophyProgress >= 90.0);
-    this.plateObject.SetActive((double) this.trophyProgress >= 90.0);
-    this.openCameraButton.controlIsEnabled = (double) this.trophyProgress >= 90.0;
+    this.playerText.gameObject.SetActive(this.trophyProgress >= PLAYER_NICK_THRESHOLD);
+    this.clientText.gameObject.SetActive(this.trophyProgress < TROPHY_UNLOCK_THRESHOLD);
+    this.screenTitle.gameObject.SetActive(this.trophyProgress < TROPHY_UNLOCK_THRESHOLD);
+    this.photoObject.gameObject.SetActive(this.trophyProgress >= TROPHY_UNLOCK_THRESHOLD);
+    this.plateObject.SetActive(this.trophyProgress >= TROPHY_UNLOCK_THRESHOLD);
+    this.openCameraButton.controlIsEnabled = this.trophyProgress >= TROPHY_UNLOCK_THRESHOLD;
     this.makePhotoButton.gameObject.SetActive(false);
     // Sharing needs a photo that exists and a camera that is not running.
-    this.sendToFriendButton.controlIsEnabled = (double) this.trophyProgress >= 90.0 && !this.takingPhoto && (bool) ((UnityEngine.Object) this.photoImage);
+    this.sendToFriendButton.controlIsEnabled = this.trophyProgress >= TROPHY_UNLOCK_THRESHOLD && !this.takingPhoto && (bool) this.photoImage;
   }
 
   /// <summary>
@@ -143,15 +143,15 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   private Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
   {
-    Texture2D texture2D = new Texture2D(targetWidth, targetHeight, source.format, false);
-    Color[] pixels = texture2D.GetPixels();
-    float num1 = (float) (1.0 / (double) source.width * ((double) source.width / (double) targetWidth));
-    float num2 = (float) (1.0 / (double) source.height * ((double) source.height / (double) targetHeight));
+    Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, false);
+    Color[] pixels = result.GetPixels();
+    float incX = (float) (1.0 / (double) source.width * ((double) source.width / (double) targetWidth));
+    float incY = (float) (1.0 / (double) source.height * ((double) source.height / (double) targetHeight));
     for (int index = 0; index < pixels.Length; ++index)
-      pixels[index] = source.GetPixelBilinear(num1 * ((float) index % (float) targetWidth), num2 * Mathf.Floor((float) (index / targetWidth)));
-    texture2D.SetPixels(pixels, 0);
-    texture2D.Apply();
-    return texture2D;
+      pixels[index] = source.GetPixelBilinear(incX * ((float) index % (float) targetWidth), incY * Mathf.Floor((float) (index / targetWidth)));
+    result.SetPixels(pixels, 0);
+    result.Apply();
+    return result;
   }
 
   /// <summary>
@@ -160,15 +160,13 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   private int FindNearestPowerOfTwo(int number)
   {
-    int num = 1;
-    int number1;
+    int power = 1;
     do
     {
-      number1 = num << 1;
-      num = number1;
+      power <<= 1;
     }
-    while (number1 < number);
-    return num;
+    while (power < number);
+    return power;
   }
 
   /// <summary>
@@ -182,25 +180,25 @@ public class MakePhotoState : MonoBehaviour
       if (WebCamTexture.devices.Length > 0)
       {
         WebCamDevice device = WebCamTexture.devices[0];
-        foreach (WebCamDevice device1 in WebCamTexture.devices)
+        foreach (WebCamDevice candidate in WebCamTexture.devices)
         {
-          if (device1.isFrontFacing)
+          if (candidate.isFrontFacing)
           {
-            device = device1;
+            device = candidate;
             break;
           }
         }
         this.webCamTexture = new WebCamTexture(device.name);
         this.webCamTexture.Play();
       }
-      this.photoObject.renderer.material.mainTexture = (Texture) this.webCamTexture;
+      this.photoObject.renderer.material.mainTexture = this.webCamTexture;
       this.sendToFriendButton.controlIsEnabled = false;
       // A higher frame rate while previewing keeps the live feed smooth; MakePhoto and
       // CloseCameraAndGoToMenu restore the default with -1.
       Application.targetFrameRate = 60;
     }
     // With no camera there is no feed to take a photo from.
-    this.takingPhoto = (UnityEngine.Object) this.webCamTexture != (UnityEngine.Object) null;
+    this.takingPhoto = this.webCamTexture != null;
     this.openCameraButton.gameObject.SetActive(false);
     this.makePhotoButton.gameObject.SetActive(true);
   }
@@ -213,12 +211,12 @@ public class MakePhotoState : MonoBehaviour
       // built.
       this.gameLinks.RequestForLinks();
       this.photoImage = this.GetPhoto();
-      this.photoObject.renderer.material.mainTexture = (Texture) this.photoImage;
+      this.photoObject.renderer.material.mainTexture = this.photoImage;
       this.webCamTexture.Stop();
       this.sendToFriendButton.controlIsEnabled = true;
       Application.targetFrameRate = -1;
       // The photo is saved so Start can restore it next session.
-      File.WriteAllBytes(Application.persistentDataPath + "/TrophyPhoto.png", this.photoImage.EncodeToPNG());
+      File.WriteAllBytes(Application.persistentDataPath + PHOTO_FILENAME, this.photoImage.EncodeToPNG());
     }
     // The rotation is reset because the captured pixels are already turned upright in GetPhoto.
     this.photoObject.transform.rotation = Quaternion.identity;
@@ -232,9 +230,9 @@ public class MakePhotoState : MonoBehaviour
     if (this.takingPhoto)
     {
       this.takingPhoto = false;
-      if ((UnityEngine.Object) this.webCamTexture != (UnityEngine.Object) null)
+      if (this.webCamTexture != null)
         this.webCamTexture.Stop();
-      this.webCamTexture = (WebCamTexture) null;
+      this.webCamTexture = null;
       Application.targetFrameRate = -1;
       this.openCameraButton.gameObject.SetActive(true);
       this.makePhotoButton.gameObject.SetActive(false);
@@ -249,9 +247,9 @@ public class MakePhotoState : MonoBehaviour
   private void SendToFriend()
   {
     Texture2D trophy = this.MakeTrophyWithPhoto(new Vector2((float) this.photoImage.width, (float) this.photoImage.height));
-    File.WriteAllBytes(Application.persistentDataPath + "/Trophy.png", trophy.EncodeToPNG());
-    UnityEngine.Object.Destroy((UnityEngine.Object) trophy);
-    new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("sharePhoto", (object) MenuState.jsonParamsRoot.GetString("shareMsgTitle"), (object) this.CreateMailBody(), (object) MenuState.jsonParamsRoot.GetString("shareViaLabel"), (object) (Application.persistentDataPath + "/Trophy.png"));
+    File.WriteAllBytes(Application.persistentDataPath + TROPHY_FILENAME, trophy.EncodeToPNG());
+    UnityEngine.Object.Destroy(trophy);
+    new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("sharePhoto", MenuState.jsonParamsRoot.GetString("shareMsgTitle"), this.CreateMailBody(), MenuState.jsonParamsRoot.GetString("shareViaLabel"), Application.persistentDataPath + TROPHY_FILENAME);
   }
 
   /// <summary>
@@ -260,18 +258,18 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   private string CreateMailBody()
   {
-    string str1 = MenuState.jsonParamsRoot.GetString("title");
-    string str2 = MenuState.jsonParamsRoot.GetString("shareMsgBody").Replace("{Title}", str1);
-    string str3 = string.Empty;
+    string title = MenuState.jsonParamsRoot.GetString("title");
+    string body = MenuState.jsonParamsRoot.GetString("shareMsgBody").Replace("{Title}", title);
+    string links = string.Empty;
     if (!string.IsNullOrEmpty(this.gameLinks.googlePlayLink))
-      str3 = str3 + MenuState.jsonParamsRoot.GetString("shareMsgBodyAndroidLink").Replace("{Link}", this.gameLinks.googlePlayLink) + "\n";
+      links = links + MenuState.jsonParamsRoot.GetString("shareMsgBodyAndroidLink").Replace("{Link}", this.gameLinks.googlePlayLink) + "\n";
     if (!string.IsNullOrEmpty(this.gameLinks.appStoreLink))
-      str3 = str3 + MenuState.jsonParamsRoot.GetString("shareMsgBodyiOSLink").Replace("{Link}", this.gameLinks.appStoreLink) + "\n";
+      links = links + MenuState.jsonParamsRoot.GetString("shareMsgBodyiOSLink").Replace("{Link}", this.gameLinks.appStoreLink) + "\n";
     if (!string.IsNullOrEmpty(this.gameLinks.flashLink))
-      str3 += MenuState.jsonParamsRoot.GetString("shareMsgBodyFlashLink").Replace("{Link}", this.gameLinks.flashLink);
-    if (!string.IsNullOrEmpty(str3))
-      str2 = str2 + "\n\n" + str3;
-    return str2;
+      links += MenuState.jsonParamsRoot.GetString("shareMsgBodyFlashLink").Replace("{Link}", this.gameLinks.flashLink);
+    if (!string.IsNullOrEmpty(links))
+      body = body + "\n\n" + links;
+    return body;
   }
 
   /// <summary>
@@ -280,16 +278,15 @@ public class MakePhotoState : MonoBehaviour
   /// </summary>
   private IEnumerator Routine_SendMail()
   {
-    MakePhotoState makePhotoState = this;
-    if (!makePhotoState.sendingMail)
+    if (!this.sendingMail)
     {
-      makePhotoState.sendingMail = true;
-      makePhotoState.gameLinks.RequestForLinks();
-      yield return (object) new WaitForSeconds(2f);
-      string str1 = makePhotoState.CreateMailBody();
-      string str2 = MenuState.jsonParamsRoot.GetString("shareMsgTitle");
-      Application.OpenURL("mailto:?subject=" + makePhotoState.MyEscapeURL(str2) + "&body=" + makePhotoState.MyEscapeURL(str1));
-      makePhotoState.sendingMail = false;
+      this.sendingMail = true;
+      this.gameLinks.RequestForLinks();
+      yield return new WaitForSeconds(2f);
+      string body = this.CreateMailBody();
+      string subject = MenuState.jsonParamsRoot.GetString("shareMsgTitle");
+      Application.OpenURL("mailto:?subject=" + this.MyEscapeURL(subject) + "&body=" + this.MyEscapeURL(body));
+      this.sendingMail = false;
     }
   }
 
@@ -309,92 +306,92 @@ public class MakePhotoState : MonoBehaviour
   private Texture2D MakeTrophyWithPhoto(Vector2 size)
   {
     MakePhotoState.RectInt subRect = new MakePhotoState.RectInt(27, 0, 888, 547);
-    MakePhotoState.RectInt destination1 = new MakePhotoState.RectInt(278, 321, 264, 160);
-    MakePhotoState.RectInt destination2 = new MakePhotoState.RectInt(278, 321, 264, 160);
-    MakePhotoState.RectInt destination3 = new MakePhotoState.RectInt(688, 427, 100, 100);
-    MakePhotoState.Int2 int2 = new MakePhotoState.Int2(808, 546);
-    float num1 = size.x / size.y;
-    float num2 = (float) destination1.width / (float) destination1.height;
-    int num3;
-    int num4;
-    int num5;
-    int num6;
-    if ((double) num2 > (double) num1)
+    MakePhotoState.RectInt photoRect = new MakePhotoState.RectInt(278, 321, 264, 160);
+    MakePhotoState.RectInt plateRect = new MakePhotoState.RectInt(278, 321, 264, 160);
+    MakePhotoState.RectInt logoRect = new MakePhotoState.RectInt(688, 427, 100, 100);
+    MakePhotoState.Int2 resultSize = new MakePhotoState.Int2(808, 546);
+    float photoAspect = size.x / size.y;
+    float slotAspect = (float) photoRect.width / (float) photoRect.height;
+    int cropWidth;
+    int cropHeight;
+    int cropX;
+    int cropY;
+    if (slotAspect > photoAspect)
     {
-      num3 = (int) size.x;
-      num4 = num3 * destination1.height / destination1.width;
-      num5 = 0;
-      num6 = ((int) size.y - num4) / 2;
+      cropWidth = (int) size.x;
+      cropHeight = cropWidth * photoRect.height / photoRect.width;
+      cropX = 0;
+      cropY = ((int) size.y - cropHeight) / 2;
     }
     else
     {
-      num4 = (int) size.y;
-      num3 = num4 * destination1.width / destination1.height;
-      num6 = 0;
-      num5 = ((int) size.x - num3) / 2;
+      cropHeight = (int) size.y;
+      cropWidth = cropHeight * photoRect.width / photoRect.height;
+      cropY = 0;
+      cropX = ((int) size.x - cropWidth) / 2;
     }
     // Reading uses the full photo width as the row stride, so size must match photoImage's
     // dimensions.
-    Color[] pixels1 = this.photoImage.GetPixels();
-    Color[] pixels2 = new Color[num3 * num4];
-    for (int index1 = 0; index1 < num4; ++index1)
+    Color[] photoPixels = this.photoImage.GetPixels();
+    Color[] croppedPixels = new Color[cropWidth * cropHeight];
+    for (int y = 0; y < cropHeight; ++y)
     {
-      for (int index2 = 0; index2 < num3; ++index2)
-        pixels2[num3 * index1 + index2] = pixels1[(int) size.x * (num6 + index1) + num5 + index2];
+      for (int x = 0; x < cropWidth; ++x)
+        croppedPixels[cropWidth * y + x] = photoPixels[(int) size.x * (cropY + y) + cropX + x];
     }
-    Texture2D tex = new Texture2D(num3, num4, TextureFormat.ARGB32, false);
-    tex.SetPixels(pixels2);
-    tex.Apply();
-    Texture2D texture2D1 = this.ScaleTexture(tex, destination1.width, destination1.height);
-    Color[] pixels3 = texture2D1.GetPixels();
-    UnityEngine.Object.Destroy((UnityEngine.Object) tex);
-    UnityEngine.Object.Destroy((UnityEngine.Object) texture2D1);
-    Color[] pixels4 = new Color[int2.x * int2.y];
-    Color[] pixels5 = this.cupOriginal.GetPixels();
-    Color[] pixels6 = this.plateImage.GetPixels();
+    Texture2D croppedPhoto = new Texture2D(cropWidth, cropHeight, TextureFormat.ARGB32, false);
+    croppedPhoto.SetPixels(croppedPixels);
+    croppedPhoto.Apply();
+    Texture2D scaledPhoto = this.ScaleTexture(croppedPhoto, photoRect.width, photoRect.height);
+    Color[] scaledPhotoPixels = scaledPhoto.GetPixels();
+    UnityEngine.Object.Destroy(croppedPhoto);
+    UnityEngine.Object.Destroy(scaledPhoto);
+    Color[] resultPixels = new Color[resultSize.x * resultSize.y];
+    Color[] cupPixels = this.cupOriginal.GetPixels();
+    Color[] platePixels = this.plateImage.GetPixels();
     // Copies the region of the cup art; the row stride is subRect.width (888), which must equal
     // the cup texture's width.
-    for (int index3 = 0; index3 < int2.x; ++index3)
+    for (int x = 0; x < resultSize.x; ++x)
     {
-      for (int index4 = 0; index4 < int2.y; ++index4)
-        pixels4[index3 + int2.x * index4] = pixels5[subRect.x + index3 + subRect.width * (subRect.y + index4)];
+      for (int y = 0; y < resultSize.y; ++y)
+        resultPixels[x + resultSize.x * y] = cupPixels[subRect.x + x + subRect.width * (subRect.y + y)];
     }
-    for (int index5 = 0; index5 < destination1.width; ++index5)
+    for (int x = 0; x < photoRect.width; ++x)
     {
-      for (int index6 = 0; index6 < destination1.height; ++index6)
-        pixels4[destination1.x + index5 + int2.x * (destination1.y + index6)] = pixels3[index5 + destination1.width * index6];
+      for (int y = 0; y < photoRect.height; ++y)
+        resultPixels[photoRect.x + x + resultSize.x * (photoRect.y + y)] = scaledPhotoPixels[x + photoRect.width * y];
     }
     // The plate is alpha-blended over the photo, a lerp from b to a by a.a, and the result is
     // forced opaque.
-    for (int index1 = 0; index1 < destination2.width; ++index1)
+    for (int x = 0; x < plateRect.width; ++x)
     {
-      for (int index2 = 0; index2 < destination2.height; ++index2)
+      for (int y = 0; y < plateRect.height; ++y)
       {
-        Color a = pixels6[index1 + destination2.width * index2];
-        Color b = pixels4[destination2.x + index1 + int2.x * (destination2.y + index2)];
-        pixels4[destination2.x + index1 + int2.x * (destination2.y + index2)] = a.a * (a - b) + b;
-        pixels4[destination2.x + index1 + int2.x * (destination2.y + index2)].a = 1f;
+        Color a = platePixels[x + plateRect.width * y];
+        Color b = resultPixels[plateRect.x + x + resultSize.x * (plateRect.y + y)];
+        resultPixels[plateRect.x + x + resultSize.x * (plateRect.y + y)] = a.a * (a - b) + b;
+        resultPixels[plateRect.x + x + resultSize.x * (plateRect.y + y)].a = 1f;
       }
     }
     // The logo is scaled to a 100x100 copy that is dropped once its pixels are read.
-    Texture2D texture2D3 = this.ScaleTexture(this.logo, destination3.width, destination3.height);
-    Color[] pixels7 = texture2D3.GetPixels();
-    UnityEngine.Object.Destroy((UnityEngine.Object) texture2D3);
-    for (int index1 = 0; index1 < destination3.width; ++index1)
+    Texture2D scaledLogo = this.ScaleTexture(this.logo, logoRect.width, logoRect.height);
+    Color[] logoPixels = scaledLogo.GetPixels();
+    UnityEngine.Object.Destroy(scaledLogo);
+    for (int x = 0; x < logoRect.width; ++x)
     {
-      for (int index2 = 0; index2 < destination3.height; ++index2)
+      for (int y = 0; y < logoRect.height; ++y)
       {
         // The logo is blended over the result by its own alpha; it stays unforced so transparency
         // from the cup art is kept.
-        Color a = pixels7[index1 + destination3.width * index2];
-        Color b = pixels4[destination3.x + index1 + int2.x * (destination3.y + index2)];
-        pixels4[destination3.x + index1 + int2.x * (destination3.y + index2)] = a.a * (a - b) + b;
+        Color a = logoPixels[x + logoRect.width * y];
+        Color b = resultPixels[logoRect.x + x + resultSize.x * (logoRect.y + y)];
+        resultPixels[logoRect.x + x + resultSize.x * (logoRect.y + y)] = a.a * (a - b) + b;
       }
     }
-    Texture2D texture2D2 = new Texture2D(int2.x, int2.y, TextureFormat.ARGB32, false);
-    texture2D2.SetPixels(pixels4);
-    texture2D2.Apply();
-    return texture2D2;
+    Texture2D result = new Texture2D(resultSize.x, resultSize.y, TextureFormat.ARGB32, false);
+    result.SetPixels(resultPixels);
+    result.Apply();
+    return result;
   }
 
   /// <summary>
