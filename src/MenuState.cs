@@ -55,7 +55,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if ((Object) MenuState._textFiles == (Object) null)
+      if (MenuState._textFiles == null)
         MenuState._textFiles = ((GameObject) Resources.Load("TextFiles", typeof (GameObject))).GetComponent<TextFiles>();
       return MenuState._textFiles;
     }
@@ -65,7 +65,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonParamsRoot == (JSONObject) null)
+      if (MenuState._jsonParamsRoot == null)
         MenuState._jsonParamsRoot = JSONObject.Parse(MenuState.textFiles.jsonParams.text);
       return MenuState._jsonParamsRoot;
     }
@@ -75,7 +75,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonConfigRoot == (JSONObject) null)
+      if (MenuState._jsonConfigRoot == null)
         MenuState._jsonConfigRoot = JSONObject.Parse(MenuState.textFiles.jsonConfig.text);
       return MenuState._jsonConfigRoot;
     }
@@ -85,7 +85,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonLevelsRoot == (JSONObject) null)
+      if (MenuState._jsonLevelsRoot == null)
         MenuState._jsonLevelsRoot = JSONObject.Parse(MenuState.textFiles.jsonLevels.text);
       return MenuState._jsonLevelsRoot;
     }
@@ -95,7 +95,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonImagesRoot == (JSONObject) null)
+      if (MenuState._jsonImagesRoot == null)
         MenuState._jsonImagesRoot = JSONObject.Parse(MenuState.textFiles.jsonImages.text);
       return MenuState._jsonImagesRoot;
     }
@@ -105,7 +105,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonGameRoot == (JSONObject) null)
+      if (MenuState._jsonGameRoot == null)
         MenuState._jsonGameRoot = JSONObject.Parse(MenuState.textFiles.jsonGame.text);
       return MenuState._jsonGameRoot;
     }
@@ -115,7 +115,7 @@ public class MenuState : MonoBehaviour
   {
     get
     {
-      if (MenuState._jsonEnvRoot == (JSONObject) null)
+      if (MenuState._jsonEnvRoot == null)
         MenuState._jsonEnvRoot = JSONObject.Parse(MenuState.textFiles.jsonEnv.text);
       return MenuState._jsonEnvRoot;
     }
@@ -148,7 +148,7 @@ public class MenuState : MonoBehaviour
         }
       }
     }
-    return (string) null;
+    return null;
   }
 
   /// <summary>
@@ -178,13 +178,13 @@ public class MenuState : MonoBehaviour
   /// </summary>
   public void HalfTransition()
   {
-    this.transitionTimer = 0.5f;
+    this.transitionTimer = MenuState.TRANSITION_TIME;
     this.halfTransition = true;
   }
 
   public void Transition()
   {
-    this.transitionTimer = 0.5f;
+    this.transitionTimer = MenuState.TRANSITION_TIME;
     this.halfTransition = false;
   }
 
@@ -197,11 +197,11 @@ public class MenuState : MonoBehaviour
     foreach (JSONValue jsonValue in arr)
     {
       if (jsonValue.Type == JSONValueType.Object)
-        jsonArray.Add((JSONValue) this.GetZeroValueTree(jsonValue.Obj));
+        jsonArray.Add(this.GetZeroValueTree(jsonValue.Obj));
       else if (jsonValue.Type == JSONValueType.Array)
-        jsonArray.Add((JSONValue) this.GetZeroValueArray(jsonValue.Array));
+        jsonArray.Add(this.GetZeroValueArray(jsonValue.Array));
       else
-        jsonArray.Add((JSONValue) 0.0);
+        jsonArray.Add(0.0);
     }
     return jsonArray;
   }
@@ -215,11 +215,11 @@ public class MenuState : MonoBehaviour
     foreach (KeyValuePair<string, JSONValue> keyValuePair in root)
     {
       if (keyValuePair.Value.Type == JSONValueType.Object)
-        jsonObject.Add(keyValuePair.Key, (JSONValue) this.GetZeroValueTree(keyValuePair.Value.Obj));
+        jsonObject.Add(keyValuePair.Key, this.GetZeroValueTree(keyValuePair.Value.Obj));
       else if (keyValuePair.Value.Type == JSONValueType.Array)
-        jsonObject.Add(keyValuePair.Key, (JSONValue) this.GetZeroValueArray(keyValuePair.Value.Array));
+        jsonObject.Add(keyValuePair.Key, this.GetZeroValueArray(keyValuePair.Value.Array));
       else
-        jsonObject.Add(keyValuePair.Key, (JSONValue) 0.0);
+        jsonObject.Add(keyValuePair.Key, 0.0);
     }
     return jsonObject;
   }
@@ -230,60 +230,60 @@ public class MenuState : MonoBehaviour
     {
       // The prize panel is unparented before Destroy so it leaves the hierarchy at once, not at
       // the end of the frame.
-      this.prizePanel.transform.parent = (Transform) null;
-      Object.Destroy((Object) this.prizePanel);
+      this.prizePanel.transform.parent = null;
+      Object.Destroy(this.prizePanel);
     }
-    JSONObject root1 = MenuState.jsonParamsRoot.GetObject("menu");
-    JSONObject jsonObject1 = root1.GetObject("screens");
-    Color color1 = MenuState.GetColor(root1.GetObject("buttonsColor"));
-    this.clientLogoBackground.SetColor(MenuState.GetColor(root1.GetObject("clientLogoBgColor")));
+    JSONObject menuParams = MenuState.jsonParamsRoot.GetObject("menu");
+    JSONObject screens = menuParams.GetObject("screens");
+    Color buttonsColor = MenuState.GetColor(menuParams.GetObject("buttonsColor"));
+    this.clientLogoBackground.SetColor(MenuState.GetColor(menuParams.GetObject("clientLogoBgColor")));
     foreach (UIButton button in this.buttons)
-      button.SetColor(color1);
-    Color color2 = MenuState.GetColor(root1.GetObject("panesColor"));
+      button.SetColor(buttonsColor);
+    Color panesColor = MenuState.GetColor(menuParams.GetObject("panesColor"));
     foreach (UIButton pane in this.panes)
-      pane.SetColor(color2);
-    Color color3 = MenuState.GetColor(root1.GetObject("textsColor"));
+      pane.SetColor(panesColor);
+    Color textsColor = MenuState.GetColor(menuParams.GetObject("textsColor"));
     foreach (SpriteText spriteText in this.texts)
-      spriteText.SetColor(color3);
+      spriteText.SetColor(textsColor);
     this.title.Text = MenuState.jsonParamsRoot.GetString("title");
-    this.title.SetColor(MenuState.GetColor(root1.GetObject("titleColor")));
-    this.playBg.SetColor(MenuState.GetColor(root1.GetObject("playBgColor")));
-    Color color4 = MenuState.GetColor(root1.GetObject("screenTitlesColor"));
-    this.aboutClientTitle.SetColor(color4);
-    this.aboutClientTitle.Text = jsonObject1.GetObject("aboutClient").GetString("title");
-    this.helpTitle.SetColor(color4);
-    this.helpTitle.Text = jsonObject1.GetObject("help").GetString("title");
-    this.messageTitle.SetColor(color4);
-    this.messageTitle.Text = jsonObject1.GetObject("message").GetString("title");
-    this.makePhotoTitle.SetColor(color4);
-    this.makePhotoTitle.Text = jsonObject1.GetObject("makePhoto").GetString("title");
-    this.achievementsTitle.SetColor(color4);
-    this.achievementsTitle.Text = jsonObject1.GetObject("achievements").GetString("title");
-    this.leaderboardTitle.SetColor(color4);
-    this.leaderboardTitle.Text = jsonObject1.GetObject("leaderboard").GetString("title");
-    this.levelsTitle.SetColor(color4);
-    this.levelsTitle.Text = jsonObject1.GetObject("levels").GetString("title");
+    this.title.SetColor(MenuState.GetColor(menuParams.GetObject("titleColor")));
+    this.playBg.SetColor(MenuState.GetColor(menuParams.GetObject("playBgColor")));
+    Color screenTitlesColor = MenuState.GetColor(menuParams.GetObject("screenTitlesColor"));
+    this.aboutClientTitle.SetColor(screenTitlesColor);
+    this.aboutClientTitle.Text = screens.GetObject("aboutClient").GetString("title");
+    this.helpTitle.SetColor(screenTitlesColor);
+    this.helpTitle.Text = screens.GetObject("help").GetString("title");
+    this.messageTitle.SetColor(screenTitlesColor);
+    this.messageTitle.Text = screens.GetObject("message").GetString("title");
+    this.makePhotoTitle.SetColor(screenTitlesColor);
+    this.makePhotoTitle.Text = screens.GetObject("makePhoto").GetString("title");
+    this.achievementsTitle.SetColor(screenTitlesColor);
+    this.achievementsTitle.Text = screens.GetObject("achievements").GetString("title");
+    this.leaderboardTitle.SetColor(screenTitlesColor);
+    this.leaderboardTitle.Text = screens.GetObject("leaderboard").GetString("title");
+    this.levelsTitle.SetColor(screenTitlesColor);
+    this.levelsTitle.Text = screens.GetObject("levels").GetString("title");
   }
 
   private void SetupObjects()
   {
     // The curtain is twice the orthographic half-extents so it covers the whole landscape view.
-    float num = (float) ScreenUtility.GetLandscapeWidth() / (float) ScreenUtility.GetLandscapeHeight();
-    Vector2 size = new Vector2(num * Camera.main.orthographicSize, Camera.main.orthographicSize) * 2f;
-    this.transitionCurtain = (GameObject) Object.Instantiate((Object) this.quadPrefab);
+    float aspect = (float) ScreenUtility.GetLandscapeWidth() / (float) ScreenUtility.GetLandscapeHeight();
+    Vector2 size = new Vector2(aspect * Camera.main.orthographicSize, Camera.main.orthographicSize) * 2f;
+    this.transitionCurtain = (GameObject) Object.Instantiate(this.quadPrefab);
     this.transitionCurtain.transform.parent = this.transform;
     this.transitionCurtain.transform.localScale = new Vector3(size.x, size.y, 1f);
-    this.transitionCurtain.transform.localPosition = new Vector3(0.0f, 0.0f, -900f);
+    this.transitionCurtain.transform.localPosition = new Vector3(0.0f, 0.0f, MenuState.CURTAIN_Z_POSITION);
     this.transitionCurtain.renderer.material = this.curtainMaterial;
-    Vector2 vector2 = new Vector2(num * Camera.main.orthographicSize, Camera.main.orthographicSize);
+    Vector2 halfSize = new Vector2(aspect * Camera.main.orthographicSize, Camera.main.orthographicSize);
     for (int index = 0; index < 3; ++index)
     {
       PanelSlider panelSlider = index == 0 ? this.infoPanelSlider : (index == 1 ? this.resultsPanelSlider : this.levelsPanelSlider);
       Transform child = panelSlider.transform.FindChild("BackButton");
       Vector3 localPosition = child.localPosition;
       // Back buttons are placed 120 units from the left edge and 90 from the bottom of the view.
-      localPosition.x = -vector2.x + 120f;
-      localPosition.y = (float) -(double) vector2.y + 90f;
+      localPosition.x = -halfSize.x + MenuState.MARGIN;
+      localPosition.y = -halfSize.y + 90f;
       child.localPosition = localPosition;
     }
   }
@@ -377,20 +377,20 @@ public class MenuState : MonoBehaviour
   private void Update()
   {
     // A half transition freezes at 0.25 s, the fully black midpoint.
-    if ((double) this.transitionTimer <= 0.0 || this.halfTransition && (double) this.transitionTimer <= 0.25)
+    if (this.transitionTimer <= 0.0f || this.halfTransition && this.transitionTimer <= 0.25f)
       return;
     this.transitionTimer -= Time.deltaTime;
-    if ((double) this.transitionTimer < 0.0)
+    if (this.transitionTimer < 0.0f)
       this.transitionTimer = 0.0f;
     // Maps the 0.5 s timer to 0-2.5 and folds it into a triangle: 0.5 gives 0, 0.25 gives 1, 0
     // gives 0. This gives a fade in and then a fade out, clamped at full black.
-    float num = (float) ((double) this.transitionTimer * 2.5 / 0.5);
-    if ((double) num > 1.25)
-      num = 2.5f - num;
-    if ((double) num > 1.0)
-      num = 1f;
+    float alpha = this.transitionTimer * 2.5f / MenuState.TRANSITION_TIME;
+    if (alpha > 1.25f)
+      alpha = 2.5f - alpha;
+    if (alpha > 1f)
+      alpha = 1f;
     Color curtainColor = this.CURTAIN_COLOR;
-    curtainColor.a = num;
+    curtainColor.a = alpha;
     this.transitionCurtain.renderer.material.color = curtainColor;
   }
 }
