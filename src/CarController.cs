@@ -90,17 +90,17 @@ public class CarController : MonoBehaviour
 			int currentLane = track.GetLaneNumber(walkLoft.crossalpha);
 			
 			//if out of range, return
-			if (((int)direction == 0 && currentLane <= 0) || (direction == Direction.Right && currentLane >= track.lanes.Count - 1))
+			if ((direction == Direction.Left && currentLane <= 0) || (direction == Direction.Right && currentLane >= track.lanes.Count - 1))
 				return;
 				
-			targetLane = ((int)direction == 0 ? (currentLane - 1) : (currentLane + 1));
+			targetLane = (direction == Direction.Left ? (currentLane - 1) : (currentLane + 1));
 			
 			moveTimer = MOVE_TIME;
 			tiltTimer = TILT_TIME;
 			
 			wholeMoveTime = moveTimer;
 			wholeTiltTime = tiltTimer;
-			tiltDirection = ((int)direction == 0 ? -1.0f : 1.0f);
+			tiltDirection = (direction == Direction.Left ? -1.0f : 1.0f);
 			
 			startingPosition = walkLoft.crossalpha;
 			
@@ -111,7 +111,7 @@ public class CarController : MonoBehaviour
 		else
 		{
 			//second lane change
-			if (((int)direction == 0 && targetLane <= 0) || (direction == Direction.Right && targetLane >= track.lanes.Count - 1))
+			if ((direction == Direction.Left && targetLane <= 0) || (direction == Direction.Right && targetLane >= track.lanes.Count - 1))
 				return;
 				
 			// Once chained moves have pushed the remaining time above TILT_TIME, further input is
@@ -120,7 +120,7 @@ public class CarController : MonoBehaviour
 				return;
 			
 			//if currently moving to the right and trying to move to the left, or vice versa, then use different easing function
-			continueEasing = (track.lanes[targetLane] < startingPosition && (int)direction == 0) ||
+			continueEasing = (track.lanes[targetLane] < startingPosition && direction == Direction.Left) ||
 							 (track.lanes[targetLane] > startingPosition && direction == Direction.Right);
 			
 			//if easing function will change and move timer is too big, store direction in next variable and do it on the next fixed update
@@ -132,7 +132,7 @@ public class CarController : MonoBehaviour
 				return;
 			}
 			
-			targetLane = ((int)direction == 0 ? (targetLane - 1) : (targetLane + 1));
+			targetLane = (direction == Direction.Left ? (targetLane - 1) : (targetLane + 1));
 			
 			// The new target is one lane further, and the remaining time plus a full MOVE_TIME
 			// becomes the new duration, restarting from the current crossalpha.
@@ -141,7 +141,7 @@ public class CarController : MonoBehaviour
 			
 			wholeMoveTime = moveTimer;
 			wholeTiltTime = tiltTimer;
-			tiltDirection = ((int)direction == 0 ? -1.0f : 1.0f);
+			tiltDirection = (direction == Direction.Left ? -1.0f : 1.0f);
 			
 			startingPosition = walkLoft.crossalpha;
 			
@@ -201,7 +201,7 @@ public class CarController : MonoBehaviour
 		track = game.track;
 		asphaltCrossSection = game.asphaltCrossSection;
 	
-		walkLoft = (MegaWalkLoftSmooth) GetComponent<MegaWalkLoftSmooth>();
+		walkLoft = GetComponent<MegaWalkLoftSmooth>();
 		walkLoft.surfaceLoft = game.loft;
 		walkLoft.surfaceLayer = 0;
 		
@@ -300,14 +300,14 @@ public class CarController : MonoBehaviour
 				currentMove = nextMove;
 				nextMove = Direction.None;
 			
-				targetLane = ((int)currentMove == 0 ? (targetLane - 1) : (targetLane + 1));
+				targetLane = (currentMove == Direction.Left ? (targetLane - 1) : (targetLane + 1));
 			
 				moveTimer = MOVE_TIME;
 				tiltTimer = TILT_TIME;
 			
 				wholeMoveTime = moveTimer;
 				wholeTiltTime = tiltTimer;
-				tiltDirection = ((int)currentMove == 0 ? -1.0f : 1.0f);
+				tiltDirection = (currentMove == Direction.Left ? -1.0f : 1.0f);
 				
 				startingPosition = walkLoft.crossalpha;
 			}
@@ -460,7 +460,7 @@ public class CarController : MonoBehaviour
 				side = Direction.Left;
 				
 			// The skid swings opposite to the dodge side: Left gives +1, Right gives -1.
-			skiddingDir = ((int)side == 0 ? 1.0f : -1.0f);
+			skiddingDir = (side == Direction.Left ? 1.0f : -1.0f);
 			
 			GoInDirection(side);
 		}
@@ -469,15 +469,15 @@ public class CarController : MonoBehaviour
 			// When already heading into the obstacle's lane, the move is reversed back out of it.
 			if (targetLane == obstacleLane)
 			{
-				Direction side = ((int)currentMove == 0 ? Direction.Right : Direction.Left);
+				Direction side = (currentMove == Direction.Left ? Direction.Right : Direction.Left);
 				
-				skiddingDir = ((int)side == 0 ? 1.0f : -1.0f);
+				skiddingDir = (side == Direction.Left ? 1.0f : -1.0f);
 				
 				GoInDirection(side);
 			}
 			else
 			{
-				skiddingDir = ((int)currentMove == 0 ? 1.0f : -1.0f);
+				skiddingDir = (currentMove == Direction.Left ? 1.0f : -1.0f);
 			}
 		}
 		
@@ -504,7 +504,7 @@ public class CarController : MonoBehaviour
 		}
 		else
 		{
-			continueEasing = (track.lanes[targetLane] < startingPosition && (int)direction == 0) ||
+			continueEasing = (track.lanes[targetLane] < startingPosition && direction == Direction.Left) ||
 							 (track.lanes[targetLane] > startingPosition && direction == Direction.Right);
 			moveTimer += MOVE_TIME;
 			tiltTimer += MOVE_TIME;
@@ -515,7 +515,7 @@ public class CarController : MonoBehaviour
 		
 		wholeMoveTime = moveTimer;
 		wholeTiltTime = tiltTimer;
-		tiltDirection = ((int)direction == 0 ? -1.0f : 1.0f);
+		tiltDirection = (direction == Direction.Left ? -1.0f : 1.0f);
 		
 		startingPosition = walkLoft.crossalpha;
 		
