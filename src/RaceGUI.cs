@@ -136,38 +136,38 @@ public class RaceGUI : MonoBehaviour
 		// This parses the file again instead of using the cached root. Both read the same
 		// jsonParams text.
 		JSONObject root = JSONObject.Parse(jsonParams.text).GetObject("raceGui");
-		Color c1 = MenuState.GetColor(root.GetObject("arrowsAndPauseColor"));
-		arrowLeftButton.SetColor(c1);
-		arrowRightButton.SetColor(c1);
-		pauseButton.SetColor(c1);
+		Color arrowsAndPauseColor = MenuState.GetColor(root.GetObject("arrowsAndPauseColor"));
+		arrowLeftButton.SetColor(arrowsAndPauseColor);
+		arrowRightButton.SetColor(arrowsAndPauseColor);
+		pauseButton.SetColor(arrowsAndPauseColor);
 		scoreSpriteText.SetColor(MenuState.GetColor(root.GetObject("pointsColor")));
 		objectiveSpriteText.SetColor(MenuState.GetColor(root.GetObject("objectiveFontColor")));
-		Color c2 = MenuState.GetColor(root.GetObject("topBackgroundColor"));
-		topBg.SetColor(c2);
-		bottomBg.SetColor(c2);
-		Color c5 = MenuState.GetColor(root.GetObject("nitroColor"));
-		nitroButtonPressed.SetColor(c5);
-		nitroButtonReleased.SetColor(c5);
+		Color topBackgroundColor = MenuState.GetColor(root.GetObject("topBackgroundColor"));
+		topBg.SetColor(topBackgroundColor);
+		bottomBg.SetColor(topBackgroundColor);
+		Color nitroColor = MenuState.GetColor(root.GetObject("nitroColor"));
+		nitroButtonPressed.SetColor(nitroColor);
+		nitroButtonReleased.SetColor(nitroColor);
 		hpProgressBar.SetColor(MenuState.GetColor(root.GetObject("hpFilledColor")));
 		hpEmptyImage.SetColor(MenuState.GetColor(root.GetObject("hpEmptyColor")));
 		timeProgressBar.SetColor(MenuState.GetColor(root.GetObject("timeFilledColor")));
 		timeEmptyImage.SetColor(MenuState.GetColor(root.GetObject("timeEmptyColor")));
 		objectiveProgressBar.SetColor(MenuState.GetColor(root.GetObject("objectiveFilledColor")));
 		objectiveEmptyImage.SetColor(MenuState.GetColor(root.GetObject("objectiveEmptyColor")));
-		Color c3 = MenuState.GetColor(root.GetObject("powerupsTextColor"));
+		Color powerupsTextColor = MenuState.GetColor(root.GetObject("powerupsTextColor"));
 		for (int i = 0; i < powerupsTime.Length; i++)
 		{
-			powerupsTime[i].SetColor(c3);
+			powerupsTime[i].SetColor(powerupsTextColor);
 		}
 		pipeImage.SetColor(MenuState.GetColor(root.GetObject("objectivePipeColor")));
 		pipeImage.gameObject.SetActive(false);
-		JSONObject tutorialRoot = GetRoot().GetObject("summaryPanel");
-		tutorialButtonNext.GetComponent<UIButton>().SetColor(MenuState.GetColor(tutorialRoot.GetObject("color")));
-		tutorialButtonStart.GetComponent<UIButton>().SetColor(MenuState.GetColor(tutorialRoot.GetObject("color")));
-		Color c4 = MenuState.GetColor(tutorialRoot.GetObject("textColor"));
+		JSONObject summaryPanelRoot = GetRoot().GetObject("summaryPanel");
+		tutorialButtonNext.GetComponent<UIButton>().SetColor(MenuState.GetColor(summaryPanelRoot.GetObject("color")));
+		tutorialButtonStart.GetComponent<UIButton>().SetColor(MenuState.GetColor(summaryPanelRoot.GetObject("color")));
+		Color tutorialTextColor = MenuState.GetColor(summaryPanelRoot.GetObject("textColor"));
 		for (int i = 0; i < tutorialTexts.Length; i++)
 		{
-			tutorialTexts[i].SetColor(c4);
+			tutorialTexts[i].SetColor(tutorialTextColor);
 		}
 	}
 
@@ -337,7 +337,7 @@ public class RaceGUI : MonoBehaviour
 	public void HideCombo()
 	{
 		LeanTween.cancel(comboSpriteText.gameObject);
-		LeanTween.moveLocalX(comboSpriteText.gameObject, storedComboSpritePos.x + 100.0f, 0.5f).setEase(LeanTweenType.easeInCirc);
+		LeanTween.moveLocalX(comboSpriteText.gameObject, storedComboSpritePos.x + HIDE_COMBO_DIFF_X, 0.5f).setEase(LeanTweenType.easeInCirc);
 	}
 
 	private List<GatePipe> pipes = new List<GatePipe>();
@@ -658,7 +658,7 @@ public class RaceGUI : MonoBehaviour
 
 	private float lowHpThreshold = 0.25f;
 	private float lowTimeThreshold = 0.15f;
-	private void SetLowHpTreshold(float threshold)
+	private void SetLowHpThreshold(float threshold)
 	{
 		lowHpThreshold = threshold;
 	}
@@ -708,7 +708,7 @@ public class RaceGUI : MonoBehaviour
 		storedComboSpritePos = comboSpriteText.transform.localPosition;
 		// The combo text starts 100 units to the right of its stored resting place, which is the
 		// same offset HideCombo uses.
-		comboSpriteText.transform.localPosition = comboSpriteText.transform.localPosition + new Vector3(100.0f, 0.0f, 0.0f);
+		comboSpriteText.transform.localPosition = comboSpriteText.transform.localPosition + new Vector3(HIDE_COMBO_DIFF_X, 0.0f, 0.0f);
 
 		storedNitroButtonPressedWidth = nitroButtonPressed.width;
 		storedNitroButtonPressedHeight = nitroButtonPressed.height;
@@ -732,18 +732,18 @@ public class RaceGUI : MonoBehaviour
 	{
 		// Children left or right of centre are pushed outward by half the camera width minus 500,
 		// which anchors them to the screen edges. A child at exactly x = 0 stays put.
-		float cameraWidth = raceCamera.orthographicSize * raceCamera.aspect -500.0f;
+		float edgeOffset = raceCamera.orthographicSize * raceCamera.aspect -500.0f;
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			Transform child = transform.GetChild(i);
 			Vector3 localPosition = child.localPosition;
 			if (child.localPosition.x < 0.0f)
 			{
-				child.localPosition = new Vector3(localPosition.x - cameraWidth, localPosition.y, localPosition.z);
+				child.localPosition = new Vector3(localPosition.x - edgeOffset, localPosition.y, localPosition.z);
 			}
 			else if (child.localPosition.x > 0.0f)
 			{
-				child.localPosition = new Vector3(localPosition.x + cameraWidth, localPosition.y, localPosition.z);
+				child.localPosition = new Vector3(localPosition.x + edgeOffset, localPosition.y, localPosition.z);
 			}
 		}
 	}
@@ -811,14 +811,14 @@ public class RaceGUI : MonoBehaviour
 		frameTop.renderer.material.color = nitroFrameColor;
 		// Each frame piece is 256 thick along its short side and as long as the view along the
 		// other. It is placed so its outer edge sits 1 unit past the view border.
-		frameBottom.transform.localScale = new Vector3(256.0f, cameraViewSize.x, 1.0f);
-		frameBottom.transform.localPosition = new Vector3(0.0f, (-cameraViewSize.y + 256.0f) * 0.5f - 1.0f, 0.0f);
-		frameLeft.transform.localScale = new Vector3(256.0f, cameraViewSize.y, 1.0f);
-		frameLeft.transform.localPosition = new Vector3((-cameraViewSize.x + 256.0f) * 0.5f - 1.0f, 0.0f, 0.0f);
-		frameRight.transform.localScale = new Vector3(256.0f, cameraViewSize.y, 1.0f);
-		frameRight.transform.localPosition = new Vector3((cameraViewSize.x - 256.0f) * 0.5f + 1.0f, 0.0f, 0.0f);
-		frameTop.transform.localScale = new Vector3(256.0f, cameraViewSize.x, 1.0f);
-		frameTop.transform.localPosition = new Vector3(0.0f, (cameraViewSize.y - 256.0f) * 0.5f + 1.0f, 0.0f);
+		frameBottom.transform.localScale = new Vector3(NITRO_FRAME_THICKNESS, cameraViewSize.x, 1.0f);
+		frameBottom.transform.localPosition = new Vector3(0.0f, (-cameraViewSize.y + NITRO_FRAME_THICKNESS) * 0.5f - 1.0f, 0.0f);
+		frameLeft.transform.localScale = new Vector3(NITRO_FRAME_THICKNESS, cameraViewSize.y, 1.0f);
+		frameLeft.transform.localPosition = new Vector3((-cameraViewSize.x + NITRO_FRAME_THICKNESS) * 0.5f - 1.0f, 0.0f, 0.0f);
+		frameRight.transform.localScale = new Vector3(NITRO_FRAME_THICKNESS, cameraViewSize.y, 1.0f);
+		frameRight.transform.localPosition = new Vector3((cameraViewSize.x - NITRO_FRAME_THICKNESS) * 0.5f + 1.0f, 0.0f, 0.0f);
+		frameTop.transform.localScale = new Vector3(NITRO_FRAME_THICKNESS, cameraViewSize.x, 1.0f);
+		frameTop.transform.localPosition = new Vector3(0.0f, (cameraViewSize.y - NITRO_FRAME_THICKNESS) * 0.5f + 1.0f, 0.0f);
 
 		endOfTimeText.gameObject.SetActive(false);
 
