@@ -54,7 +54,7 @@ public class CarState : MonoBehaviour {
 	
 	float explosionEmitTimer;
 	
-	LTDescr currentTwean;
+	LTDescr currentTween;
 	
 	float jumpTimer;
 	
@@ -111,7 +111,7 @@ public class CarState : MonoBehaviour {
 		if (invulnerabilityTimer > 0.0f)
 		{
 			invulnerabilityTimer -= Time.deltaTime;
-			raceGui.SetPowerupTime(0, invulnerabilityTimer);
+			raceGui.SetPowerupTime(RaceGUI.INVULNERABILITY, invulnerabilityTimer);
 			
 			shieldTimer += Time.deltaTime;
 			
@@ -126,7 +126,7 @@ public class CarState : MonoBehaviour {
 			
 			// Triangle wave with a 1 s period, 0→1→0, then mapped into alpha 70/255..195/255 so
 			// the shield pulses without fully vanishing.
-			float glow = Mathf.Repeat(shieldTimer * 2.0f, 2.0f);
+			float glow = Mathf.Repeat(shieldTimer * SHIELD_GLOW_SPEED, 2.0f);
 			if (glow > 1.0f)
 				glow = 2.0f - glow;
 			float minGlow = (70.0f/255.0f);
@@ -141,7 +141,7 @@ public class CarState : MonoBehaviour {
 			if (invulnerabilityTimer <= 0.0f)
 			{
 				invulnerabilityTimer = 0.0f;
-				raceGui.HidePowerup(0);
+				raceGui.HidePowerup(RaceGUI.INVULNERABILITY);
 				shield.SetActive(false);
 				game.SetVulnerabilityMode(false);
 			}
@@ -150,12 +150,12 @@ public class CarState : MonoBehaviour {
 		if (nitroTimer > 0.0f)
 		{
 			nitroTimer -= Time.deltaTime;
-			raceGui.SetPowerupTime(1, nitroTimer);
+			raceGui.SetPowerupTime(RaceGUI.NITRO, nitroTimer);
 			
 			if (nitroTimer <= 0.0f)
 			{
 				nitroTimer = 0.0f;
-				raceGui.HidePowerup(1);
+				raceGui.HidePowerup(RaceGUI.NITRO);
 				foreach(ParticleEmitter flame in nitroFlames)
 				{
 					// Flames stay on after the pickup ends if nitro was also toggled on by hand,
@@ -169,16 +169,16 @@ public class CarState : MonoBehaviour {
 		if (noControlTimer > 0.0f)
 		{
 			noControlTimer -= Time.deltaTime;
-			raceGui.SetPowerupTime(2, noControlTimer);
+			raceGui.SetPowerupTime(RaceGUI.NO_CONTROL, noControlTimer);
 			
 			if (noControlTimer <= 0.0f)
 			{
 				noControlTimer = 0.0f;
-				raceGui.HidePowerup(2);
+				raceGui.HidePowerup(RaceGUI.NO_CONTROL);
 				
 				// Fades the frozen tint back out over 1 s, then swaps back to the normal body
 				// material once the fade completes.
-				currentTwean =		LeanTween.value(gameObject, ChangeCarColor, 1.0f, 0.0f, 1.0f).setOnComplete(ChangeCarMaterial);
+				currentTween =		LeanTween.value(gameObject, ChangeCarColor, 1.0f, 0.0f, 1.0f).setOnComplete(ChangeCarMaterial);
 			}
 		}
 		
@@ -193,12 +193,12 @@ public class CarState : MonoBehaviour {
 		if (switchedSteeringTimer > 0.0f)
 		{
 			switchedSteeringTimer -= Time.deltaTime;
-			raceGui.SetPowerupTime(4, switchedSteeringTimer);
+			raceGui.SetPowerupTime(RaceGUI.SWITCHED_STEERING, switchedSteeringTimer);
 			
 			if (switchedSteeringTimer <= 0.0f)
 			{
 				switchedSteeringTimer = 0.0f;
-				raceGui.HidePowerup(4);
+				raceGui.HidePowerup(RaceGUI.SWITCHED_STEERING);
 				
 				switchedSteeringIcon.SetActive(false);
 			}
@@ -279,10 +279,10 @@ public class CarState : MonoBehaviour {
 		// refreshes the time.
 		if (invulnerabilityTimer == 0.0f)
 		{
-			raceGui.ShowPowerup(0);
+			raceGui.ShowPowerup(RaceGUI.INVULNERABILITY);
 		}
 		
-		raceGui.SetPowerupTime(0, INVULNERABILITY_TIME);
+		raceGui.SetPowerupTime(RaceGUI.INVULNERABILITY, INVULNERABILITY_TIME);
 		invulnerabilityTimer = INVULNERABILITY_TIME;
 		
 		shield.SetActive(true);
@@ -292,10 +292,10 @@ public class CarState : MonoBehaviour {
 	{
 		if (nitroTimer == 0.0f)
 		{
-			raceGui.ShowPowerup(1);
+			raceGui.ShowPowerup(RaceGUI.NITRO);
 		}
 		
-		raceGui.SetPowerupTime(1, NITRO_TIME);
+		raceGui.SetPowerupTime(RaceGUI.NITRO, NITRO_TIME);
 		nitroTimer = NITRO_TIME;
 		
 		foreach(ParticleEmitter flame in nitroFlames)
@@ -314,10 +314,10 @@ public class CarState : MonoBehaviour {
 	{
 		if (noControlTimer == 0.0f)
 		{
-			raceGui.ShowPowerup(2);
+			raceGui.ShowPowerup(RaceGUI.NO_CONTROL);
 		}
 		
-		raceGui.SetPowerupTime(2, NO_CONTROL_TIME);
+		raceGui.SetPowerupTime(RaceGUI.NO_CONTROL, NO_CONTROL_TIME);
 		noControlTimer = NO_CONTROL_TIME;
 		
 		// Swapped before the tween starts, so ChangeCarColor tints the frozen material and not the
@@ -326,12 +326,12 @@ public class CarState : MonoBehaviour {
 		
 		// Cancels a fade still running from an earlier freeze or thaw, so two tweens never write
 		// the colour at once.
-		if (currentTwean != null) {
-			currentTwean.cancel();
-			currentTwean = null;
+		if (currentTween != null) {
+			currentTween.cancel();
+			currentTween = null;
 		}
 		
-		currentTwean = LeanTween.value(gameObject, ChangeCarColor, 0.0f, 1.0f, 1.0f);
+		currentTween = LeanTween.value(gameObject, ChangeCarColor, 0.0f, 1.0f, 1.0f);
 	}
 	
 	void ChangeCarColor(float value) {
@@ -350,15 +350,15 @@ public class CarState : MonoBehaviour {
 		// it.
 		if (switchedSteeringTimer == 0.0f)
 		{
-			raceGui.ShowPowerup(4);
-			raceGui.SetPowerupTime(4, SWITCHED_STEERING_TIME);
+			raceGui.ShowPowerup(RaceGUI.SWITCHED_STEERING);
+			raceGui.SetPowerupTime(RaceGUI.SWITCHED_STEERING, SWITCHED_STEERING_TIME);
 			switchedSteeringTimer = SWITCHED_STEERING_TIME;
 			
 			switchedSteeringIcon.SetActive(true);
 		}
 		else
 		{
-			raceGui.HidePowerup(4);
+			raceGui.HidePowerup(RaceGUI.SWITCHED_STEERING);
 			switchedSteeringTimer = 0.0f;
 			switchedSteeringIcon.SetActive(false);
 		}
