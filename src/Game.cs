@@ -850,8 +850,8 @@ public class Game : MonoBehaviour
 			collisionDetector.carState = carState;
 		}
 		//items
-		itemArray[0] = (GameObject)Instantiate(Resources.Load("Coin"));
-		ElvaTixUtils.SetLayerRecursively(itemArray[0], LayerMask.NameToLayer("Items"));
+		itemArray[COIN] = (GameObject)Instantiate(Resources.Load("Coin"));
+		ElvaTixUtils.SetLayerRecursively(itemArray[COIN], LayerMask.NameToLayer("Items"));
 		itemArray[BOMB] = bombPrefab;
 		itemArray[FIRST_AID_KIT] = firstAidKitPrefab;
 		itemArray[INVULNERABILITY] = invulnerabilityPrefab;
@@ -1151,7 +1151,7 @@ public class Game : MonoBehaviour
 					// at least 5 units from any obstacle in the same lane. The track loops, so the
 					// loop ends once a far enough point is found. If the lane is crowded all
 					// round, it could run for a long time.
-					position += COLLISION_FORWARD_SPEED_MULTIPLIER;
+					position += 20.0f;
 					// GetPos takes a normalised 0..1 path parameter, so the distance along the
 					// track is divided by the path length.
 					worldPos = carController.walkLoft.GetPos(position / track.pathLength);
@@ -1185,7 +1185,7 @@ public class Game : MonoBehaviour
 					Vector3 worldPos;
 					do
 					{
-						position += COLLISION_FORWARD_SPEED_MULTIPLIER;
+						position += 20.0f;
 						worldPos = carController.walkLoft.GetPos(position / track.pathLength);
 						worldPos.x += track.lanes[lane];
 					}
@@ -1352,12 +1352,12 @@ public class Game : MonoBehaviour
 							cameraController.SetZoom(val);
 			
 			// Slot 3 is the slow-motion power-up indicator in the race GUI.
-			raceGui.SetPowerupTime(3, slowMotionTimer);
+			raceGui.SetPowerupTime(RaceGUI.SLO_MO, slowMotionTimer);
 			if (slowMotionTimer <= 0)
 			{
 				slowMotionTimer = 0;
 				Time.timeScale = 1;
-				raceGui.HidePowerup(3);
+				raceGui.HidePowerup(RaceGUI.SLO_MO);
 
 				raceGui.SetSloMoEffect(false);
 			}
@@ -1403,10 +1403,10 @@ public class Game : MonoBehaviour
 		{
 			if (slowMotionTimer == 0)
 			{
-				raceGui.ShowPowerup(3);
+				raceGui.ShowPowerup(RaceGUI.SLO_MO);
 			}
 
-			raceGui.SetPowerupTime(3, time * Time.timeScale);
+			raceGui.SetPowerupTime(RaceGUI.SLO_MO, time * Time.timeScale);
 
 			raceGui.SetSloMoEffect(true);
 		}
