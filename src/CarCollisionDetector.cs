@@ -68,8 +68,8 @@ public class CarCollisionDetector : MonoBehaviour
             // along its speed, with lift from the speed's magnitude.
             if (bombHit)
             {
-                rigidbody.AddForce(800.0f * transform.forward);
-                rigidbody.AddForce(700.0f * transform.up);
+                rigidbody.AddForce(Game.BOMB_FORWARD_SPEED_MULTIPLIER * transform.forward);
+                rigidbody.AddForce(Game.BOMB_UP_SPEED_MULTIPLIER * transform.up);
                 rigidbody.AddTorque(UnityEngine.Random.Range(150.0f, 300.0f) * (UnityEngine.Random.Range(0, 2) == 0 ? -1.0f : 1.0f) * transform.right);
                 rigidbody.AddTorque(UnityEngine.Random.Range(0.0f, 150.0f) * (UnityEngine.Random.Range(0, 2) == 0 ? -1.0f : 1.0f) * transform.forward);
             }
@@ -77,8 +77,8 @@ public class CarCollisionDetector : MonoBehaviour
             {
                 float speed = carController.GetSpeed();
 
-                rigidbody.AddForce(20.0f * speed * transform.forward);
-                rigidbody.AddForce(2.0f * Mathf.Abs(speed) * transform.up);
+                rigidbody.AddForce(Game.COLLISION_FORWARD_SPEED_MULTIPLIER * speed * transform.forward);
+                rigidbody.AddForce(Game.COLLISION_UP_SPEED_MULTIPLIER * Mathf.Abs(speed) * transform.up);
             }
 
             transform.localRotation = Quaternion.identity;
@@ -175,13 +175,13 @@ public class CarCollisionDetector : MonoBehaviour
             {
                 if (isHittingFromBehind)
                 {
-                    game.AddPoints(HIT_DAMAGE);
-                    raceGui.ShowPopup(string.Format("{0}{1}", "+", (int)HIT_DAMAGE));
+                    game.AddPoints(Game.COLLISION_POINTS);
+                    raceGui.ShowPopup(string.Format("{0}{1}", "+", Game.COLLISION_POINTS));
                 }
                 else
                 {		
-                    game.AddPoints(HEAL_AMOUNT);
-                    raceGui.ShowPopup(string.Format("{0}{1}", "+", (int)HEAL_AMOUNT));
+                    game.AddPoints(Game.HEAD_ON_COLLISION_POINTS);
+                    raceGui.ShowPopup(string.Format("{0}{1}", "+", Game.HEAD_ON_COLLISION_POINTS));
                 }
             }
 
@@ -214,7 +214,7 @@ public class CarCollisionDetector : MonoBehaviour
                         break;
                     
                     case Item.Type.SloMo:
-                        game.StartSlowMotion(0.42f, 10);
+                        game.StartSlowMotion(Game.SLOW_MOTION_POWER_UP_SPEED, Game.SLOW_MOTION_POWER_UP_TIME);
                         audioSlowDown.Play();
                         break;
                     
@@ -257,11 +257,11 @@ public class CarCollisionDetector : MonoBehaviour
                         break;
                     
                     case Item.Type.MoreTime:
-                        game.AddTime(5.0f);
+                        game.AddTime(Game.MORE_TIME_TIME);
                         break;
                     
                     case Item.Type.LessTime:
-                        game.AddTime(-5.0f);
+                        game.AddTime(Game.LESS_TIME_TIME);
                         break;
                     
                     case Item.Type.Coin:

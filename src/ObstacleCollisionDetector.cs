@@ -84,8 +84,8 @@ public class ObstacleCollisionDetector : MonoBehaviour {
 				rigidbody.useGravity = true;
 				// Forward and upward pushes scale with the combined speed; abs keeps the upward
 				// one positive for oncoming lanes.
-				rigidbody.AddForce(20.0f * speed * transform.forward);
-				rigidbody.AddForce(2.0f * Mathf.Abs(speed) * transform.up);
+				rigidbody.AddForce(Game.COLLISION_FORWARD_SPEED_MULTIPLIER * speed * transform.forward);
+				rigidbody.AddForce(Game.COLLISION_UP_SPEED_MULTIPLIER * Mathf.Abs(speed) * transform.up);
 				rigidbody.AddTorque(UnityEngine.Random.Range(-1.0f, 1.0f) * 10.0f * transform.up);
 			}
 		}
