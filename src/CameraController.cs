@@ -62,9 +62,8 @@ public class CameraController : MonoBehaviour
     {
         track = game.track;
 
-        // The start animation runs at SHAKE_RADIUS alpha per second, so 0.25 per second reaches
-        // alpha 1 after 4 seconds, matching START_ANIM_TIME.
-        this.speed = SHAKE_RADIUS;
+        // The start animation runs at 0.25 alpha per second, so it lasts START_ANIM_TIME.
+        this.speed = 1 / START_ANIM_TIME;
         this.spline = Spline.Start;
 
         this.cameraOriginalPos = startSpline.transform.localPosition;
