@@ -181,8 +181,8 @@ public class GameState : GameStateBase
 
 			// Slots are indexed by item type, so all twelve exist and start disabled; a type
 			// absent from the level file stays disabled.
-			items = new ItemData[12];
-			for( int i = 0; i < 12; ++i)
+			items = new ItemData[Game.ITEM_COUNT];
+			for( int i = 0; i < Game.ITEM_COUNT; ++i)
 			{
 				items[i] = new ItemData();
 				items[i].enabled = false;
@@ -195,67 +195,67 @@ public class GameState : GameStateBase
 			for( int i = 0; i < jsonItems.Length; ++i )
 			{
 				ItemData itemData	= new ItemData();
-				int type	= 0;
+				int type	= Game.COIN;
 
 				itemData.itemType	= jsonItems[i].Obj.GetString("type");
 				switch( itemData.itemType )
 				{
 				case "coin":
-					type = 0;
+					type = Game.COIN;
 					itemData.isHelpful = true;
 					break;
 				case "bomb":
-					type = 1;
+					type = Game.BOMB;
 					itemData.isHelpful = false;
 					break;
 
 				case "firstAidKit":
-					type = 2;
+					type = Game.FIRST_AID_KIT;
 					itemData.isHelpful = true;
 					break;
 					
 				case "invulnerability":
-					type = 3;
+					type = Game.INVULNERABILITY;
 					itemData.isHelpful = true;
 					break;
 					
 				case "jumpLeft":
-					type = 4;
+					type = Game.JUMP_LEFT;
 					itemData.isHelpful = false;
 					break;
 					
 				case "jumpRight":
-					type = 5;
+					type = Game.JUMP_RIGHT;
 					itemData.isHelpful = false;
 					break;
 					
 				case "lessTime":
-					type = 6;
+					type = Game.LESS_TIME;
 					itemData.isHelpful = false;
 					break;
 					
 				case "moreTime":
-					type = 7;
+					type = Game.MORE_TIME;
 					itemData.isHelpful = true;
 					break;
 					
 				case "nitro":
-					type = 8;
+					type = Game.NITRO;
 					itemData.isHelpful = false;
 					break;
 					
 				case "noControl":
-					type = 9;
+					type = Game.NO_CONTROL;
 					itemData.isHelpful = false;
 					break;
 					
 				case "sloMo":
-					type = 10;
+					type = Game.SLO_MO;
 					itemData.isHelpful = true;
 					break;
 					
 				case "switchedSteering":
-					type = 11;
+					type = Game.SWITCHED_STEERING;
 					itemData.isHelpful = false;
 					break;
 
@@ -273,7 +273,7 @@ public class GameState : GameStateBase
 			}
 
 			// Slot 0 is the coin; every level is expected to list it.
-			if( !items[0].enabled )
+			if( !items[Game.COIN].enabled )
 			{
 				Debug.LogError("Levels file incorrect - coin item must be enabled for all levels.");
 			}
