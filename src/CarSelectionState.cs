@@ -168,8 +168,7 @@ public class CarSelectionState : MonoBehaviour {
 
     // Invokes whatever was queued; if OnConfirmed runs while the field is still null, this call
     // throws.
-    var toEnvoke = OnPopupConfirm;
-    toEnvoke();
+    OnPopupConfirm();
     OnPopupConfirm = null;
   }
 

@@ -18,10 +18,9 @@ public class EndOfTimeText : MonoBehaviour
 	/// </summary>
 	public void StartAnimation()
 	{
-		Vector3 sv = fullScale;
 		gameObject.transform.localScale = new Vector3(0f, 0f, 0f);
 		
-		LeanTween.scale(gameObject, sv, 0.5f).setEase(LeanTweenType.easeOutBack).setUseEstimatedTime(true);
+		LeanTween.scale(gameObject, fullScale, 0.5f).setEase(LeanTweenType.easeOutBack).setUseEstimatedTime(true);
 		LeanTween.value(gameObject, UpdateAlpha, 1f, 1f, 3f).setEase(LeanTweenType.easeOutSine).setOnComplete(FadeOut).setUseEstimatedTime(true);
 	}
 	

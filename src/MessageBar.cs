@@ -17,9 +17,8 @@ public class MessageBar : MonoBehaviour
   /// </summary>
   public void SetOpened(bool opened)
   {
-    bool flag = true;
     this.msgClosedSprite.gameObject.SetActive(!opened);
-    this.msgOpenedSprite.gameObject.SetActive(opened == flag);
+    this.msgOpenedSprite.gameObject.SetActive(opened);
   }
 
   /// <summary>

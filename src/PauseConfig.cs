@@ -8,27 +8,27 @@ public class PauseConfig {
 	/// all old positions first, so the order of writes does not matter.
 	/// </summary>
 	public static void ConfigureButtons() {
-		var pauseRace = PauseGame.Instance;
-		var soundsOldPosition = pauseRace.soundsButton.transform.localPosition;
-		var vibrationOldPosition = pauseRace.vibrationButton.transform.localPosition;
-		var menuButtonOldPosition = pauseRace.goToMenuButton.transform.localPosition;
-		var restartButtonOldPosition = pauseRace.restartButton.transform.localPosition;
-		var pauseButtonOldPosition = pauseRace.playButton.transform.localPosition;
-		var helpButtonOldPositionOldPosition = pauseRace.helpButton.transform.localPosition;
-		pauseRace.soundsButton.transform.localPosition = new Vector3(
+		var pauseGame = PauseGame.Instance;
+		var soundsOldPosition = pauseGame.soundsButton.transform.localPosition;
+		var vibrationOldPosition = pauseGame.vibrationButton.transform.localPosition;
+		var menuButtonOldPosition = pauseGame.goToMenuButton.transform.localPosition;
+		var restartButtonOldPosition = pauseGame.restartButton.transform.localPosition;
+		var playButtonOldPosition = pauseGame.playButton.transform.localPosition;
+		var helpButtonOldPosition = pauseGame.helpButton.transform.localPosition;
+		pauseGame.soundsButton.transform.localPosition = new Vector3(
 			menuButtonOldPosition.x + 40,
 			vibrationOldPosition.y - 40,
 			soundsOldPosition.z
 			);
-		pauseRace.vibrationButton.transform.localPosition = new Vector3(
-			pauseButtonOldPosition.x - 40,
+		pauseGame.vibrationButton.transform.localPosition = new Vector3(
+			playButtonOldPosition.x - 40,
 			vibrationOldPosition.y - 40,
 			vibrationOldPosition.z
 			);
-		pauseRace.helpButton.transform.localPosition = new Vector3(
+		pauseGame.helpButton.transform.localPosition = new Vector3(
 			restartButtonOldPosition.x,
 			(vibrationOldPosition.y + restartButtonOldPosition.y) / 2.0f + 40,
-			helpButtonOldPositionOldPosition.z
+			helpButtonOldPosition.z
 			);
 	}
 }
