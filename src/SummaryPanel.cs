@@ -459,18 +459,18 @@ public class SummaryPanel : MonoBehaviour
 
 
         // Each earned star re-emits particles every 4 seconds while shown.
-        float SINGLE = 4.0f;
+        float starParticlesInterval = 4.0f;
         lastStar1 += Time.deltaTime;
         lastStar2 += Time.deltaTime;
         lastStar3 += Time.deltaTime;
 
-        if (lastStar1 > SINGLE && starCount > 0)
+        if (lastStar1 > starParticlesInterval && starCount > 0)
         { ShowStarParticles0(); }
 
-        if (lastStar2 > SINGLE && starCount > 1)
+        if (lastStar2 > starParticlesInterval && starCount > 1)
         { ShowStarParticles1(); }
 
-        if (lastStar3 > SINGLE && starCount > 2)
+        if (lastStar3 > starParticlesInterval && starCount > 2)
         { ShowStarParticles2(); }
 
         UpdateTimeAndPercentText();
@@ -681,10 +681,10 @@ public class SummaryPanel : MonoBehaviour
     void ChooseWinText()
     {
         // winTexts is indexed by stars earned minus one; a missing entry shows empty text.
-        int textTreshold = starCount - 1;
-        if (textTreshold < winTexts.Count && textTreshold >= 0)
+        int winTextIndex = starCount - 1;
+        if (winTextIndex < winTexts.Count && winTextIndex >= 0)
         {
-            winText.Text = winTexts[textTreshold];
+            winText.Text = winTexts[winTextIndex];
         }
         else
         {
