@@ -38,10 +38,10 @@ public class RaceGUITester : MonoBehaviour
 
         // Parses the whole levels file each time and shows the tutorial for the entry at index 1,
         // so the array needs at least two levels.
-        JSONArray costsJSON = JSONObject.Parse(jsonLevels.text).GetValue("levels").Array;
+        JSONArray levelsJSON = JSONObject.Parse(jsonLevels.text).GetValue("levels").Array;
 
         var level = new GameState.LevelSpecific();
-        level.Load(costsJSON[1].Obj, null);
+        level.Load(levelsJSON[1].Obj, null);
         raceGui.ShowTutorial(level);
     }
 
@@ -69,10 +69,10 @@ public class RaceGUITester : MonoBehaviour
     void OnPausePressed()
     {
         Debug.Log("pause pressed!");
-        JSONArray costsJSON = JSONObject.Parse(jsonLevels.text).GetValue("levels").Array;
+        JSONArray levelsJSON = JSONObject.Parse(jsonLevels.text).GetValue("levels").Array;
         
         var level = new GameState.LevelSpecific();
-        level.Load(costsJSON[1].Obj, null);
+        level.Load(levelsJSON[1].Obj, null);
         raceGui.ShowTutorial(level);
     }
 

@@ -69,8 +69,7 @@ namespace HTMLEngine.EZGUI
 		{
 			get
 			{
-				float SCALE = 1.0f;
-				return SCALE * spriteText.lineHeight;
+				return spriteText.lineHeight;
 			}
 		}
 
@@ -111,15 +110,15 @@ namespace HTMLEngine.EZGUI
 
 		public override void Draw(HtRect rect, HtColor color, string text)
 		{
-			GameObject 	parentObject;
+			GameObject 	cloneObject;
 			SpriteText	clone;
 
-			parentObject 		= (GameObject)Instantiate( spriteText.gameObject, new Vector3(rect.X, -rect.Y, 1000), Quaternion.identity );
-			clone 				= parentObject.GetComponent<SpriteText>();
+			cloneObject 		= (GameObject)Instantiate( spriteText.gameObject, new Vector3(rect.X, -rect.Y, 1000), Quaternion.identity );
+			clone 				= cloneObject.GetComponent<SpriteText>();
 			clone.color 		= new Color32(color.R, color.G, color.B, color.A);
 			clone.Text 			= text;
 			clone.maxWidth 		= rect.Width;
-			parentObject.transform.parent = parent;
+			cloneObject.transform.parent = parent;
 		}
 	}
 
@@ -171,10 +170,10 @@ namespace HTMLEngine.EZGUI
 			// Y is negated and the position shifted by half the size, placing the sprite's center
 			// at the rectangle's center.
 			go.transform.localPosition = new Vector3(rect.X, -rect.Y, 0) + new Vector3(rect.Width / 2f, -rect.Height / 2f, 0);
-			UIButton clone 	= go.GetComponent<UIButton>();
-			clone.color 		= new Color32(color.R, color.G, color.B, color.A);
-			clone.width= rect.Width;
-			clone.height= rect.Height;
+			UIButton button 	= go.GetComponent<UIButton>();
+			button.color 		= new Color32(color.R, color.G, color.B, color.A);
+			button.width= rect.Width;
+			button.height= rect.Height;
 			go.transform.parent = parent;
 		}
 	}
