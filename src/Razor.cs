@@ -53,7 +53,7 @@ public class Razor : MonoBehaviour
 
 	// Session state
 	private string session_id;
-	private int start_milis;
+	private int start_seconds;
 	private string startDateTime;
 
 	// Assets
@@ -206,17 +206,17 @@ public class Razor : MonoBehaviour
 
 		int SECONDS_TO_RENEW_SESSION = 30;
 
-		int current_milis = UDID.GetMiliseconds();
-		int session_milis = PlayerPrefs.GetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", -1);
+		int current_seconds = UDID.GetSeconds();
+		int session_seconds = PlayerPrefs.GetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", -1);
 
 		// No saved pause time means there is no earlier session to continue.
-		if (session_milis == -1) {
+		if (session_seconds == -1) {
 			session_id = GenSessionId();
 			return;
 		}
 
 		// A resume within the threshold of the last pause keeps the current id.
-		if (current_milis - session_milis > SECONDS_TO_RENEW_SESSION) {
+		if (current_seconds - session_seconds > SECONDS_TO_RENEW_SESSION) {
 			session_id = GenSessionId();
 			return;
 		}
@@ -230,7 +230,7 @@ public class Razor : MonoBehaviour
 		UpdateSessionID();
 
 		// Marks the start of the span reported at the next pause.
-		start_milis = UDID.GetMiliseconds();
+		start_seconds = UDID.GetSeconds();
 		startDateTime = GetUTCDateTimeString();
 	}
 
@@ -241,15 +241,15 @@ public class Razor : MonoBehaviour
 		Debug.Log("On Pause");
 		// Saved right away so the next resume can decide whether to continue this session, even
 		// after a quit.
-		PlayerPrefs.SetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", UDID.GetMiliseconds());
+		PlayerPrefs.SetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", UDID.GetSeconds());
 		PlayerPrefs.Save();
 
 		// Only a session that has started is reported.
 		if (session_id != null) {
-			int current_milis = UDID.GetMiliseconds();
+			int current_seconds = UDID.GetSeconds();
 			string endDateTime = GetUTCDateTimeString();
 
-			int duration = current_milis - start_milis;
+			int duration = current_seconds - start_seconds;
 			PostInfo(duration * 1000, startDateTime, endDateTime);
 		}
 	}

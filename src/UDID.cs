@@ -14,11 +14,11 @@ public class UDID
 	}
 
 	/// <summary>
-	/// Whole seconds since 1970 (UTC), despite the name: Razor compares differences with a number
-	/// of seconds and multiplies them by 1000 to report milliseconds. Kept across runs in
-	/// PlayerPrefs, so it is wall-clock time.
+	/// Whole seconds since 1970 (UTC): Razor compares differences with a number of seconds and
+	/// multiplies them by 1000 to report milliseconds. Kept across runs in PlayerPrefs, so it is
+	/// wall-clock time.
 	/// </summary>
-	public static int GetMiliseconds()
+	public static int GetSeconds()
 	{
 		return (int) (DateTime.UtcNow - EPOCH).TotalSeconds;
 	}

@@ -161,7 +161,7 @@ namespace Tests
 			string first = Assert.Single(SessionIds(Take()));
 
 			// Pretend the last pause was 31 s ago; ids are made from the time to the second, so let one pass.
-			PlayerPrefs.SetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", UDID.GetMiliseconds() - 31);
+			PlayerPrefs.SetInt(GameState.GetPlayerPrefsPrefix() + "session_milis", UDID.GetSeconds() - 31);
 			Thread.Sleep(1000);
 			Do("resume", "pause");
 			Assert.NotEqual(first, Assert.Single(SessionIds(Take())));
