@@ -169,7 +169,7 @@ public class MenuState : MonoBehaviour
   /// </summary>
   public static Color GetColor(JSONObject jsonObject)
   {
-    return new Color((float) jsonObject.GetNumber("r") / (float) byte.MaxValue, (float) jsonObject.GetNumber("g") / (float) byte.MaxValue, (float) jsonObject.GetNumber("b") / (float) byte.MaxValue, (float) jsonObject.GetNumber("a") / (float) byte.MaxValue);
+    return new Color((float) jsonObject.GetNumber("r") / 255f, (float) jsonObject.GetNumber("g") / 255f, (float) jsonObject.GetNumber("b") / 255f, (float) jsonObject.GetNumber("a") / 255f);
   }
 
   /// <summary>
