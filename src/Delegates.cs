@@ -4,4 +4,4 @@ using UnityEngine;
 /// <summary>
 /// Loads an asset of the given type from a path and returns it as a UnityEngine.Object.
 /// </summary>
-public delegate UnityEngine.Object AssetLoaderDelegate( string path, System.Type type );
+public delegate UnityEngine.Object LoadAssetDelegate( string path, System.Type type );

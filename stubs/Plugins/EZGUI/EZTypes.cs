@@ -2,7 +2,6 @@
 // delegates, the IUIObject interface of every control, and the types that only appear in the
 // signatures of EZ GUI's interfaces and delegates kept in src/ (IKeyFocusable, IUIContainer,
 // ISpriteAggregator, ISpritePackable, EZDragDropDelegate).
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -55,4 +54,3 @@ public class TextureAnim
 }
 
 public delegate string PathFromGUIDDelegate( string guid );
-public delegate UnityEngine.Object LoadAssetDelegate( string path, Type type );
